@@ -1,0 +1,513 @@
+using AForge.Video.DirectShow;
+using AxWMPLib;
+using Gif.Components;
+using io.api;
+using IpSocket;
+using Log;
+using Microsoft.CSharp.RuntimeBinder;
+using MultiLanguage;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Serialization.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using WMPLib;
+using ZXing;
+using ZXing.Common;
+using ZXing.QrCode.Internal;
+using static ATM.MemberCard;
+
+namespace ATM
+{
+	public partial class AtmForm : Form
+	{
+		public Reply ShowGift()
+		{
+			dynamic result = new Reply();
+			try
+			{
+				string text = "";
+				if (Raffle.type == RaffleType.ExchangeGame && !Exchange.Game.isOver)
+				{
+					text = Exchange.CurrentOrder?.sale_number ?? "";
+				}
+				DateTime now = DateTime.Now;
+				dynamic data = this.Gift.Data;
+				data.account_day = AccountDay.ToString(Global.DateFormat);
+				data.shift_id = this.Shift.ID;
+				data.created_at = now.ToString(Global.TimeFormat);
+				data.sale_number = text;
+				data = this.Card.CopyTo(data);
+				data = this.Card.Transaction.CopyTo(data);
+				dynamic x = new JObject();
+				x.action = "532";
+				x.data = data;
+				result = this.QueryServer(x);
+				if (this.Card != AtmForm.NoCard)
+				{
+					this.Card.Transaction.Merge(result.data);
+				}
+				if (result?.success ?? false)
+				{
+					data = result.data;
+					this.Gift.Send(data);
+				}
+				else
+				{
+					this.Web.ShowError(15, ShowButton.Cancel);
+				}
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+			}
+			return result;
+		}
+
+		public Reply GetGiftLog(int amount)
+		{
+			Reply json = new Reply { action = "536" };
+			try
+			{
+				var x = new
+				{
+					action = "536",
+					data = new
+					{
+						limit = "0",
+						offset = "10",
+						order = new { column = "id", direction = "desc" }
+					}
+				};
+				json = this.QueryServer(JsonConvert.SerializeObject(x));
+				if (!json.success)
+				{
+					JArray jarray = new JArray();
+					json.data.Add("winners", jarray);
+					foreach (string text in from y in Directory.GetDirectories(Token.Gift.Log.Folder)
+					orderby y descending
+					select y)
+					{
+						foreach (string text2 in from d in Directory.GetDirectories(text)
+						orderby d descending
+						select d)
+						{
+							foreach (string path in from m in Directory.GetDirectories(text2)
+							orderby m descending
+							select m)
+							{
+								foreach (string path2 in from f in Directory.GetFiles(path)
+								orderby f descending
+								select f)
+								{
+									try
+									{
+										JObject jobject = JObject.Parse(File.ReadAllText(path2));
+										jarray.Add(jobject);
+										if (jarray.Count >= amount)
+										{
+											json.success = true;
+											return json;
+										}
+									}
+									catch (Exception ex)
+									{
+										this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
+										{
+											amount
+										});
+									}
+								}
+							}
+						}
+					}
+					json.success = true;
+				}
+			}
+			catch (Exception ex2)
+			{
+				this.CatchException(ex2, MethodInfo.GetCurrentMethod(), new object[]
+				{
+					amount
+				});
+			}
+			return json;
+		}
+
+		public bool Paused
+		{
+			get
+			{
+				return Pause.List.Count > 0;
+			}
+		}
+
+		public bool OutOfService
+		{
+			get
+			{
+				return Config.Staff.OutOfService.Get();
+			}
+			set
+			{
+				Config.Staff.OutOfService.Set(value);
+			}
+		}
+
+		private Task WaitWeb { get; set; }
+
+		/// <summary>
+		/// 完全鎖機、整台機器當機呼叫服務 (room live、彩登、調分、異常登出)
+		/// </summary>
+		public void CallAttendant(string message, WebUI.DialogStytle stytle = null)
+		{
+			try
+			{
+				this.DeviceOnOff(WebUI.Page.Unknown);
+				string title = MultiLanguage?.GetMessageDefault(13, MessageType.M, new object[0]);
+				Pause pause = new Pause
+				{
+					Title = title,
+					Message = message,
+					Dialog = stytle
+				};
+				if (!Pause.List.Exists((x) => x.Equals(pause)))
+				{
+                    Pause.List.Add(pause);
+                }
+				Pause pause0 = Pause.List.First();
+				ShowDialogOf(pause0);
+
+				StackFrame[] callStack = new StackTrace().GetFrames();
+				string infomation = "Message:" + pause.Message + Environment.NewLine;
+				infomation += "Methods:";
+				foreach (StackFrame method in callStack)
+				{
+					infomation += Environment.NewLine + method.GetMethod().Name;
+				}
+				Log.Write(infomation, "CallAttendant");
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
+				{
+					message,
+					stytle
+				});
+			}
+		}
+
+		/// <summary>
+		/// 擺機要影響畫面 只剩下interface (借分異常登出、短線超過限制時間)
+		/// </summary>
+		public void CallOutOfService(string message = "", WebUI.DialogStytle stytle = null)
+		{
+			try
+			{
+				this.DeviceOnOff(WebUI.Page.Unknown);
+				string title = MultiLanguage.GetMessageDefault(41, MessageType.M, new object[0]);
+				Monitor.Service.Trigger(true, title);
+				Pause pause = new Pause
+				{
+					Title = title,
+					Message = message,
+					Dialog = stytle
+				};
+				if (!Pause.List.Exists((x) => x.Equals(pause)))
+				{
+					Pause.List.Insert(0, pause);
+				}
+				ShowDialogOf(pause);
+				
+                StackFrame[] callStack = new StackTrace().GetFrames();
+                string infomation = "Message:" + pause.Message + Environment.NewLine;
+                infomation += "Methods:";
+                foreach (StackFrame method in callStack)
+                {
+                    infomation += Environment.NewLine + method.GetMethod().Name;
+                }
+                Log.Write(infomation, "CallOutOfService");
+            }
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
+				{
+					message,
+					stytle
+				});
+			}
+		}
+
+		public void ShowDialogOf(Pause pause)
+		{
+			try
+			{
+				if(Web == null || Web.CurrentPage == WebUI.Page.Unknown)
+				{
+					Action Wait_Web = () =>
+					{
+						while(Web == null || Web.CurrentPage == WebUI.Page.Unknown)
+						{
+							Task.Delay(300).Wait();
+						}
+					};
+					this.WaitWeb = Global.RunOne(this.WaitWeb, Wait_Web);
+				}
+				else
+				{
+                    WebUI.DialogStytle dialog = pause?.Dialog ?? (new WebUI.DialogStytle
+                    {
+                        SubtitleFont = new WebUI.Font { Size = 36 }
+                    });
+                    this.Web.ShowColorDialog(pause.Title, pause.Message, dialog);
+                }
+
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
+				{
+					pause
+				});
+			}
+		}
+
+		public void ClearError(string msg)
+		{
+			try
+			{
+				Pause pause = Pause.List.Find((x) => x.Message == msg);
+				if (pause != null)
+				{
+					int num = Pause.List.IndexOf(pause);
+					Pause.List.Remove(pause);
+					if (num == 0)
+					{
+						this.StartService();
+					}
+					if (Pause.List.Count > 0)
+					{
+						Pause pause2 = Pause.List.First<Pause>();
+						this.ShowDialogOf(pause2);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
+				{
+					msg
+				});
+			}
+		}
+
+		public void StartService()
+		{
+			try
+			{
+				Pause.List.Clear();
+				if (this.OutOfService)
+				{
+					this.CallOutOfService("", null);
+				}
+				else
+				{
+					WebUI.Page arg = (this.Web != null) ? this.Web.CurrentPage : WebUI.Page.Unknown;
+					this.DeviceOnOff(arg);
+					if (this.Web != null)
+					{
+						this.Web.CloseDialog();
+					}
+					this.Monitor.Service.Trigger(false, "");
+				}
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+			}
+		}
+
+		#region 遊戲幣使用判斷
+
+		public bool TokenOnSale { get; set; }
+
+		public Control TokenSentUI { get; set; }
+
+        public Token.Level TokenLevel { get; set; }
+
+		public Token.Level BillLevel { get; set; }
+
+		public Token.Level CoinLevel { get; set; }
+
+		public Token.Exchange Exchange { get; set; }
+
+		public TokenFor TokenType { get; set; }
+
+		public TokenFor MakeUpType { get; set; }
+
+		private void TokenInitialize()
+		{
+			try
+			{
+				Token.Level.MultiLanguage = MultiLanguage;
+				TokenLevel = new Token.Level("TOKEN", DeviceID.Hopper);
+				TokenLevel.FullAlert += new Token.Level.AlertCallBack(FullLevelAlert);
+				TokenLevel.LowAlert += new Token.Level.AlertCallBack(LowLevelAlert);
+				BillLevel = new Token.Level("BILL", DeviceID.Note);
+				BillLevel.FullAlert += new Token.Level.AlertCallBack(FullLevelAlert);
+				BillLevel.LowAlert += new Token.Level.AlertCallBack(LowLevelAlert);
+				BillLevel.ShowPercent = true;
+				CoinLevel = new Token.Level("COIN", DeviceID.CoinHopper);
+				CoinLevel.FullAlert += new Token.Level.AlertCallBack(FullLevelAlert);
+				CoinLevel.LowAlert += new Token.Level.AlertCallBack(LowLevelAlert);
+				CoinLevel.ShowPercent = true;
+
+				if (TokenLevel.Min == 0)
+					TokenLevel.SetLimit(300, TokenLevel.Max);
+				if (TokenLevel.Max == uint.MaxValue)
+					TokenLevel.SetLimit(TokenLevel.Min, 6000);
+					
+				if (BillLevel.Max == uint.MaxValue)
+					BillLevel.SetLimit(BillLevel.Min, 400);
+				if (CoinLevel.Max == uint.MaxValue)
+					CoinLevel.SetLimit(CoinLevel.Min, 2000);
+           
+                #region 兌換券
+                Exchange = new Token.Exchange(this);
+				Exchange.CatchException += new Token.Exchange.NewException(CatchException);
+				Exchange.AllEnd += new Token.Exchange.EndEvent(Exchange_AllEnd);
+				#endregion
+				#region 獎勵遊戲
+				this.Gift = new Token.Gift(this, new JObject());
+                ExtraToken = new Token.Game(0);
+				#endregion
+
+				#region 格擋式投幣器
+				Token.Sending.Timeout += SendingTimeout;
+				#endregion
+			}
+			catch (Exception ex)
+			{
+				CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+			}
+		}
+
+		private void FullLevelAlert(string message, Token.Level ch)
+		{
+			try
+			{
+				switch (ch.Device)
+				{
+					case DeviceID.Hopper:
+						this.Monitor.TokenIN.Trigger(true, "DISABLED DUE TO HOPPER FULL");
+						break;
+					case DeviceID.CoinHopper:
+						this.Monitor.CoinLevel.Trigger(true, message);
+						break;
+					case DeviceID.Note:
+						this.Monitor.NoteLevel.Trigger(true, message);
+						break;
+				}
+				if (this.Initializing)
+				{
+					this.CallAttendant(message, null);
+				}
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
+				{
+					message,
+					ch
+				});
+			}
+		}
+
+		private void LowLevelAlert(string message, Token.Level ch)
+		{
+			try
+			{
+				switch (ch.Device)
+				{
+					case DeviceID.Hopper:
+						this.Monitor.TokenLevel.Trigger(true, message);
+						break;
+					case DeviceID.Note:
+						break;
+					case DeviceID.CoinHopper:
+						break;
+				}
+				if (this.Initializing)
+				{
+					this.CallAttendant(message, null);
+				}
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
+				{
+					message,
+					ch
+				});
+			}
+		}
+
+		public void CheckLevel(bool callAttendant = true)
+		{
+			try
+			{
+				string text = "";
+				if (TokenLevel.Full)
+				{
+					this.Monitor.TokenIN.Trigger(true, "DISABLED DUE TO HOPPER FULL");
+				}
+				else
+				{
+					this.Monitor.TokenIN.Trigger(false, "");
+				}
+				if (TokenLevel.Low)
+				{
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(69, MessageType.M, new object[0]).Trim(), "<br>");
+				}
+				if (BillLevel.Full)
+				{
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(70, MessageType.M, new object[0]).Trim(), "<br>");
+				}
+				if (BillLevel.Low)
+				{
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(71, MessageType.M, new object[0]).Trim(), "<br>");
+				}
+				if (CoinLevel.Full)
+				{
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(72, MessageType.M, new object[0]).Trim(), "<br>");
+				}
+				if (CoinLevel.Low)
+				{
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(73, MessageType.M, new object[0]).Trim(), "<br>");
+				}
+				if (text.Length > 0 & callAttendant)
+				{
+					this.CallAttendant(text, null);
+				}
+			}
+			catch (Exception ex)
+			{
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+			}
+		}
+		#endregion
+	}
+}

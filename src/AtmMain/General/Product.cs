@@ -1,0 +1,44 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+
+namespace ATM
+{
+    public class Product
+    {
+        public OnSale ToSale { get; set; }
+        public string Key { get { return ToSale.ToString().ToLower(); } set
+            {
+                foreach (OnSale _val in Enum.GetValues(typeof(OnSale)))
+                {
+                    if (value.ToLower() == _val.ToString().ToLower())
+                    {
+                        ToSale = _val;
+                        return;
+                    }
+                }
+            }
+        }
+        public string Title { get; set; }
+        public int ID { get; set; }
+        public int Type { get; set; }
+        public int Price { get; set; }
+
+        public static List<Product> ConvertToList(AtmForm atm, string strReceive)
+        {
+            var _result = new List<Product>();
+            try
+            {
+                dynamic _json = JObject.Parse(strReceive); 
+                _result = JsonConvert.DeserializeObject<List<Product>>(((JArray)_json.data.types[0].product).ToString());
+            }
+            catch (Exception ex) { atm?.CatchException(ex, MethodBase.GetCurrentMethod() , atm, strReceive); }
+
+            return _result;
+        }
+
+    }
+}

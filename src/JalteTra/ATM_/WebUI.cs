@@ -1,0 +1,85 @@
+using System;
+using System.Net.Sockets;
+
+using System.Reflection;
+
+
+using static ATM.MainSettingStructs;
+using static ATM.AtmForm;
+using System.Windows.Forms;
+using MultiLanguage;
+using System.Net.NetworkInformation;
+using System.Security.Cryptography;
+
+
+
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using IO.Swagger.Api;
+using IO.Swagger.Client;
+using IO.Swagger.Model;
+using ATM.Model;
+
+using ATM.WebSocket;
+
+namespace ATM
+{
+    public partial class WebUI
+    {
+        private AtmForm                MainForm    { get; set; }
+
+        public void ShowTokenSent(uint cash, uint token, bool completed)
+        {
+            try
+            {
+                dynamic res = new JObject();
+                res.action = "511";
+                res.data = new JObject();
+                res.data.amount = cash;
+                res.data.token = token;
+                res.data.completed = completed;
+
+                Send(res.ToString());
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod());
+            }
+        }
+
+        public void ShowTokenSent(uint token)
+        {
+            try
+            {
+                dynamic res = new JObject();
+                res.action = "534";
+                res.data = new JObject();
+                res.data.token = token;
+
+                Send(res.ToString());
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod());
+            }
+        }
+
+        public void SetCardToken(uint token)
+        {
+            try
+            {
+                dynamic res = new JObject();
+                res.action = "526";
+                res.data = new JObject();
+                res.data.token = token;
+                res.data.max_pick = MainForm.TokenLevel.Value;
+
+                Send(res.ToString());
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod());
+            }
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using AForge.Video.DirectShow;
+using IpSocket;
+using MultiLanguage;
+using Newtonsoft.Json.Linq;
+using SuperSocket.SocketBase.Config;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Resources;
+using ZXing;
+using ZXing.Common;
+
+namespace ATM
+{
+    public partial class AtmForm : Form
+    {
+        public Reply GetGift()
+        {
+            dynamic res = new Reply();
+            try
+            {
+                switch (Raffle.type)
+                {
+                    case RaffleType.ExchangeGame:
+
+                        if (Card == NoCard)
+                        {
+                            var files = new List<string>(Directory.GetFiles(Token.Gift.UnsentLog.Folder));
+                            var romove = files.Find(x => JObject.Parse(File.ReadAllText(x))["sale_number"].ToString() == Exchange.CurrentOrder.sale_number);
+                            if (romove != null)
+                            {
+                                Gift.Load(romove);
+                                res.action = "531";
+                                res.success = true;
+                                res.data = Gift.Data;
+                                res.data.left = Exchange.Game.Play().LeftChance;
+                                return res;
+                            }
+                        }
+
+                        dynamic data = new JObject();
+                        data.action = "531";
+                        data.data = new JObject();
+                        data.data.sale_number = string.Empty;
+                        if (!Exchange.Game.isOver)
+                        {
+                            if (Exchange.CurrentOrder != null)
+                            {
+                                Exchange.CurrentOrder.CopyTo(data.data, Set.Intersect);
+                            }
+                        }
+                        data.data.raffle_id = Raffle.ID;
+                        data.data.shift_id = Shift.ID;
+                        dynamic json = Card.CopyTo(data.data);
+                        res = QueryServer(data);
+                        if (res?.success ?? false)
+                        {
+                            Gift = new Token.Gift(res.data);
+                            if (Card == NoCard)
+                            {
+                                res.data.left = Exchange.Game.Play().LeftChance;
+                            }
+                            else
+                            {
+                                res.data.left = --Card.Game;
+                            }
+                        }
+                        else
+                        {
+                            Web.ShowError(15, ShowButton.Cancel);
+                        }
+
+                        break;
+                    case RaffleType.ExtraToken:
+                        {
+                            dynamic data9 = new JObject();
+                            data9.action = "531";
+                            data9.data = new JObject();
+                            data9.data.raffle_id = Raffle.ID;
+                            data9.data.shift_id = Shift.ID;
+                            data9.data.sale_number = "";
+                            data9.data.card_number = Card.Number;
+                            data9.data.card_serno = Card.SerialNumber;
+                            data9.data.last_code = Card.LastCode;
+
+                            res = QueryServer(data9);
+
+                            if (res?.success ?? false)
+                            {
+                                Gift = new Token.Gift(res.data);
+                                res.data.left = ExtraToken.Play().LeftChance;
+                            }
+                            else
+                            {
+                                Web.ShowError(15, ShowButton.Cancel);
+                            }
+
+                            break;
+                        }
+                }
+            }
+            catch (Exception e)
+            {
+                CatchException(e, MethodBase.GetCurrentMethod());
+            }
+
+            return res;
+        }
+
+    }
+}
