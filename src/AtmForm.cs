@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using io.card;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json.Linq;
 

@@ -13,7 +13,6 @@ using AForge.Video.DirectShow;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperSocket.WebSocket;
-using static ATM.Counter;
 namespace ATM
 {
 public partial class WebUI
@@ -137,7 +136,7 @@ public partial class WebUI
 						MainForm.Promo.Avail();
 						Task task = new Task(() =>
 						{
-							while (MainForm.Exchange.Sending.Status == Token.Status.Checking)
+							while (MainForm.Exchange.Sending.Status == Token.Sending.Step.Doing)
 							{
 								Task.Delay(1).Wait();
 							}

@@ -1,13 +1,12 @@
 using ATM.Monitor;
 using io.api;
-using io.api.LED;
 using IpSocket;
 using Log;
 using Miteren;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperSocket.Common;
+using Token;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,9 +18,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
-using WinAPI;
-using static ATM.Token;
-using static ATM.Token.Record;
 using static io.api.Cashbox;
 using static io.api.MCU;
 
@@ -465,7 +461,7 @@ namespace ATM
             {
                 Card = NoCard;
                 ReceiveCard = NoCard;
-                TokenPickUp = new Token.PickUp(this, Card);
+                TokenPickUp = new Token.PickUp(this, Card, 0);
                 CardLevelListTxt = Environment.CurrentDirectory + "\\Token\\CardLevelList.txt";
             }
             catch (Exception ex)

@@ -1,15 +1,11 @@
 using System;
-using DeviceIOForm;
 using System.Windows.Forms;
 using io.api;
 using System.Threading.Tasks;
-using DEV_ATM;
-using AForge.Video;
 using AForge.Video.DirectShow;
 using System.Collections.Generic;
 using IpSocket;
 using System.IO;
-using UIComponent;
 using Log;
 using System.Reflection;
 using Newtonsoft.Json;

@@ -1,7 +1,3 @@
-using ATM.Bonus;
-using ATM.BYPASS;
-using ATM.Bonus.Service;
-using ATM.Exchange;
 using io.api;
 using IpSocket;
 using MultiLanguage;
@@ -72,7 +68,7 @@ namespace ATM
 								this.Card.Transaction.LogID = response.data.transaction_log_id;
 								if (this.TokenPickUp.Status == global::Token.Sending.Step.Done)
 								{
-									this.Web.Redirect(global::WebUI.Page.PickUpResult);
+									this.Web.Redirect(WebUI.Page.PickUpResult);
 								}
 								else
 								{
@@ -97,7 +93,7 @@ namespace ATM
 									int value2 = this.Exchange.Rate[Cash].LuckyDraw;
 									if (value > 0 || value2 > 0)
 									{
-										if (!this.WinPosPrinter.Enabled)
+										if (!WinPosPrinter.Enabled)
 										{
 											string Message = "The Config of Printer is Not Enabled.";
 											this.Web.ShowDialog(Message, ShowButton.OK);
@@ -142,7 +138,7 @@ namespace ATM
 							case Pay.Point:
 								if (this.Exchange.Sending.Total == sent)
 								{
-									this.Web.Redirect(global::WebUI.Page.ProductExchangeResult);
+									this.Web.Redirect(WebUI.Page.ProductExchangeResult);
 								}
 								else
 								{
@@ -155,7 +151,7 @@ namespace ATM
 						{
 							Action act = delegate ()
 							{
-								Action<object> completed = this.Token.Sending.Completed;
+								Sending.CallBack completed = Sending.Completed;
 								if (completed != null)
 								{
 									completed(this.Emptying);
@@ -179,7 +175,7 @@ namespace ATM
 						break;
 					default:
 						{
-							Action<object> completed2 = this.Token.Sending.Completed;
+							Sending.CallBack completed2 = Sending.Completed;
 							if (completed2 != null)
 							{
 								completed2(null);
@@ -188,10 +184,10 @@ namespace ATM
 						}
 				}
 				this.StatusReport();
-				InteractiveUI web = this.Web;
+				WebUI web = this.Web;
 				if (web != null)
 				{
-					web.Idle = global::WebUI.IdleStatus.Recounting;
+					web.Idle = WebUI.IdleStatus.Recounting;
 				}
 				this.OccuredIO &= ~MCU.ErrorCode.HOPPER;
 				this.OccuredIO &= ~MCU.ErrorCode.HOPPER_BUSY;

@@ -15,7 +15,6 @@ using Newtonsoft.Json.Linq;
 using Elnevio;
 using ATM.OtherForm;
 using static ATM.WebUI;
-using static ATM.WebUI.Monitor;
 using static ATM.WebUI.Page;
 
 namespace ATM

@@ -131,7 +131,7 @@ namespace ATM
                     case API096: // IO Busy
                         Monitor.IO.Trigger(true, MultiLanguage.GetMessageDefault(59, MessageType.M));
                         new Monitor.Event(Monitor.Event.Type.IO_POWER, d_command, 0);
-                        Exchange.End(true);
+                        Exchange.End();
                         break;
                     case API097: // IO Full
                         Monitor.IO.Trigger(true, "QUEUE FULL");
@@ -147,7 +147,7 @@ namespace ATM
 
                     case API110: // Coin Accepted
                         IO.recycleAnyCoin();
-                        CurrWebUI_Timer.StartTickTimer();
+                        Web.Idle = WebUI.IdleStatus.Recounting;
 
                         bool _coin_u32_ok = uint.TryParse(reply.data["value"], out uint total_coin);
 
@@ -180,7 +180,7 @@ namespace ATM
                             break;
                         }
 
-                        CurrWebUI_Timer.StartTickTimer();
+                        Web.Idle = WebUI.IdleStatus.Recounting;
 
                         if (uint.TryParse(reply.data["value"], out NoteAmount))
                         {
@@ -273,11 +273,11 @@ namespace ATM
                     case API120: // Token In
                         Web.Idle = WebUI.IdleStatus.Recounting;
                         if (!StringToBool(reply.data["repeat"]))
-                            ReceiveToken(1);
+                            ReceiveToken();
                         break;
 
                     case API121: // Checking Token
-                        CurrWebUI_Timer.StartTickTimer();
+                        Web.Idle = WebUI.IdleStatus.Recounting;
                         Monitor.TokenIN.Trigger(true, MultiLanguage.GetMessageDefault(54, MessageType.M));
                         break;
 
@@ -320,7 +320,7 @@ namespace ATM
                         {
                             TokenOutput(emptied, true);
                             SendingComplete(emptied);
-                            if (TokenType.IsContain(enumTransactionType.EMPTYING))
+                            if (TokenType == TokenFor.EMPTYING)
                                 Monitor.TokenOUT.Trigger(false);
                             else if (printer_remain > 0 && CurrentSending != Emptying)
                                 Monitor.TokenOUT.Trigger(true, "JAM");
@@ -330,7 +330,7 @@ namespace ATM
                         TokenLevel.CheckOK();
                         if (IO.Product == ProductType.ATM2_0)
                         {
-                            CurrWebUI_UpdateTokenLevel.Run(TokenLevel.Value, TokenLevel.Max);
+                            Web.ShowTokenLevel(TokenLevel.Value, TokenLevel.Max);
                         }
                         break;
 
@@ -408,7 +408,7 @@ namespace ATM
 
                                 dynamic write_reply = new JObject();
                                 write_reply.data = write_reply_data;
-                                Reply reply2 = Web.QueryServer(write_reply);
+                                Reply reply2 = QueryServer(write_reply);
 
                                 if (reply2.success)
                                     Web.ReadCard(card);
@@ -438,7 +438,7 @@ namespace ATM
                             reply2.code = 1;
                             reply2.message = MultiLanguage.GetMessage(51, MessageType.M);
 
-                            Web.Send(reply2);
+                            Web.Send(reply2.ToString());
                         }
                         break;
 
@@ -469,6 +469,22 @@ namespace ATM
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// IO 回傳的旗標字串 ("1"/"true") 轉為 bool
+        /// </summary>
+        public bool StringToBool(string value)
+        {
+            try
+            {
+                return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod(), value);
+            }
+            return false;
         }
     }
 }

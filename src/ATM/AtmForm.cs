@@ -1,5 +1,3 @@
-using io.api.devices.dispenser;
-using io.api.system;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -6,14 +6,9 @@ using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Threading;
 using System.Windows.Forms;
-using RespService;
-using RespUI;
-using MediaDevice;
 using MultiLanguage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Io.Component.View;
-using Io.Component.Socket;
 
 namespace ATM
 {

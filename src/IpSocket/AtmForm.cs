@@ -1,22 +1,11 @@
-using AccessToParkingAPI;
-using AccessToParkingAPI.Models.Info;
-using AccessToParkingAPI.Models.Reports;
-using ATM.Finance;
-using Camera;
-using CodeTask;
 using MultiLanguage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using shortid;
-using SSM;
 
-using OemManagement.Models;
 using System;
 using System.Management;
 using System.Reflection;
 using System.Windows.Forms;
-using WebSocket = ATM.Client.WebSocket;
-using IO = AccessToParkingAPI.Controllers.IO;
 
 namespace ATM
 {

@@ -5,6 +5,7 @@ using SuperSocket.WebSocket;
 using Newtonsoft.Json;
 using System.Reflection;
 using System.Media;
+using WebAction = AtmAction;
 
 namespace ATM
 {

@@ -12,9 +12,7 @@ namespace ATM {
 	using System.Windows.Forms;
 	using System.Xml.XPath;
 	using System.Xml.Xsl;
-	using ATM.My;
 	using Sockets;
-	using static ATM.Log;
 	public partial class WebUI {
 		#region Properties
 		

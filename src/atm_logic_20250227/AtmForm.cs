@@ -16,15 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Security.AccessControl;
-using ATM.Connector.DBConn;
-using Daldavo.api.DataAccess;
-using Daldavo.api.DataAccess.Product;
 using ATM.Monitor;
-using ATM.Connector;
-using Daldavo.api.DataAccess.LocalServer;
-using Daldavo.api.DataAccess.Metabase;
-using Daldavo.api.DataAccess.Tracking;
-using ATM.Connector.Processor;
 using MultiLanguage;
 
 namespace ATM {

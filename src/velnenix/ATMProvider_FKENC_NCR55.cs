@@ -1,7 +1,5 @@
 using System;
 using System.Reflection;
-using io.card;
-using io.card.payment;
 using System.Media;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -16,15 +14,9 @@ using ATM.Properties;
 using IpSocket;
 using AForge.Video.DirectShow;
 using Microsoft.Win32;
-using ZXing;
 using System.Net.Http.Headers;
-using SuperSocket.SocketBase.Protocol;
 using SuperSocket.WebSocket;
-using SuperSocket.SocketBase.Command;
 using SuperSocket.SocketBase;
-using SuperSocket.WebSocket.Command;
-using SuperSocket.WebSocket.Protocol;
-using SuperSocket.WebSocket.SubProtocol;
 
 namespace ATM {
     public partial class WebUI {

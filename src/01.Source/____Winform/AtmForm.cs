@@ -1,4 +1,3 @@
-using ATM.Model;
 using Log;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

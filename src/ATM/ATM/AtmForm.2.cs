@@ -1,5 +1,5 @@
 using ATM.OtherForm;
-using ATM.Token;
+using Token;
 using IpSocket;
 using Microsoft.CSharp.RuntimeBinder;
 using MultiLanguage;
@@ -49,23 +49,8 @@ namespace ATM
 			set;
 		} = AtmForm.LanguageFolder + "Media.txt";
 
-		public OtherForm.SettingHome SettingForm
-		{
-			get;
-			set;
-		}
 
-		public uint TokenIN
-		{
-			get;
-			set;
-		}
 
-		public bool OutOfService
-		{
-			get;
-			set;
-		}
 
 		public static List<string> NotLogActions = new List<string>
 		{
@@ -204,6 +189,5 @@ namespace ATM
 			return result;
 		}
 
-		public Exchange Exchange { get; set; }
 	}
 }

@@ -1,6 +1,4 @@
 using AForge.Video.DirectShow;
-using AxWMPLib;
-using Gif.Components;
 using io.api;
 using IpSocket;
 using Log;
@@ -24,10 +22,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using WMPLib;
-using ZXing;
-using ZXing.Common;
-using ZXing.QrCode.Internal;
 using static ATM.MemberCard;
 
 namespace ATM

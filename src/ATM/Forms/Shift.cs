@@ -5,10 +5,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Threading.Tasks;
-using static ATM.Monitor;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using IoApi;
 using SuperSocket.SocketBase;
 
 namespace ATM

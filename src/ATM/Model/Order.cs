@@ -28,6 +28,13 @@ namespace ATM
         public string last_code { get; set; }
         public Token.Promo Promo { get; set; }
 
+        public Order() { }
+
+        public Order(Payment payment)
+        {
+            payments = new List<Payment> { payment };
+        }
+
         public static new Order Parse(string json)
         {
             try

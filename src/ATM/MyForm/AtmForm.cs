@@ -1,9 +1,3 @@
-using ATM.MyCard;
-using ATM.MyClass;
-using ATM.MyComponent;
-using ATM.MyEnum;
-using ATM.MyProperties;
-using ATM.MyUI;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Drawing;

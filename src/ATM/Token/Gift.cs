@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ATM;
-using ATM.WinPosPrinter;
+using static ATM.WinPosPrinter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 namespace Token

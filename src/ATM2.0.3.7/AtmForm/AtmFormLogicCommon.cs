@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using ATM.Log;
 using ATM.OtherForm;
-using ATM.Token;
+using Token;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using io.api.v2;
 using System.Windows.Forms;
-using static ATM.FormChangeUI;
 
 namespace ATM
 {

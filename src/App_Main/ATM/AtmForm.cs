@@ -1,9 +1,4 @@
-using io.selrevo.iosfifoh.api;
-using Ipsm.Message;
-using Ipsm.Service;
 using IpSocket;
-using IpSocket.Common;
-using IpSocket.EventArg;
 using MultiLanguage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

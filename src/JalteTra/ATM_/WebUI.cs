@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Reflection;
 
 
-using static ATM.MainSettingStructs;
 using static ATM.AtmForm;
 using System.Windows.Forms;
 using MultiLanguage;
@@ -15,18 +14,12 @@ using System.Security.Cryptography;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using IO.Swagger.Api;
-using IO.Swagger.Client;
-using IO.Swagger.Model;
-using ATM.Model;
 
-using ATM.WebSocket;
 
 namespace ATM
 {
     public partial class WebUI
     {
-        private AtmForm                MainForm    { get; set; }
 
         public void ShowTokenSent(uint cash, uint token, bool completed)
         {

@@ -1,4 +1,5 @@
 using ATM;
+using Monitor = ATM.Monitor;
 using System.Collections.Generic;
 
 namespace Miteren

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using IpSocket;
-using AForge.Video;
 using AForge.Video.DirectShow;
 using MultiLanguage;
 using System.Management;
@@ -33,11 +32,6 @@ namespace ATM
             return jobject.ToString();
         }
 
-        private enum Target
-        {
-            Server,
-            Client
-        }
 
         private string MessageTo(Target target, string innerMessage)
         {

@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Management;
 using IpSocket;
 using MultiLanguage;
-using Gen2.COMMON;
 
 namespace ATM
 {

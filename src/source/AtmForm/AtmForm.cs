@@ -2,7 +2,6 @@ using AForge.Video.DirectShow;
 using IpSocket;
 using MultiLanguage;
 using Newtonsoft.Json.Linq;
-using SuperSocket.SocketBase.Config;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,8 +10,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Resources;
-using ZXing;
-using ZXing.Common;
 
 namespace ATM
 {

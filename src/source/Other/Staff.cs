@@ -1,7 +1,5 @@
 namespace ATM
 {
-    using ExtensionMethods;
-
     public class Staff
     {
         //員工資料庫

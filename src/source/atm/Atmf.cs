@@ -15,24 +15,9 @@ using Newtonsoft.Json.Linq;
 namespace ATM {
     public partial class AtmForm : Form {
 
-        private static String RuleTxt;
-        private static String ProductRuleTxt;
 
         #region Form property
 
-        internal WebUI Web { get; set; }
-        public MemberCard Card { get; set; }
-        public Token.PickUp TokenPickUp { get; set; }
-        public uint TokenIN { get; set; }
-        public uint TokenOUT { get; set; }
-        public int FetchLightSec { get; set; }
-        private int LedTTL { get; set; }
-        public Token.Gift Gift { get; set; }
-        public Control TokenSentUI { get; set; }
-        public Token.Level TokenLevel { get; set; }
-        public Token.Exchange Exchange { get; set; }
-        public TokenFor TokenType { get; set; }
-        public TokenFor MakeUpType { get; set; }
         #endregion
 
         /// <summary>

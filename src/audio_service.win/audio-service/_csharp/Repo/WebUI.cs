@@ -16,8 +16,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperSocket.WebSocket;
 
-using static AtmSqliteTemp;
-using static Global;
 
 namespace ATM
 {

@@ -13,6 +13,7 @@ namespace ATM
     public delegate void NewException(Exception ex, System.Reflection.MethodBase method, params object[] args);
 
     static public NewException CatchException;
+    public enum Set { Union, Intersect }
     public JObject ToJObject()
     {
       try
