@@ -151,7 +151,7 @@ namespace ATM
 						{
 							Action act = delegate ()
 							{
-								Sending.CallBack completed = Sending.Completed;
+								Token.Sending.CallBack completed = Token.Sending.Completed;
 								if (completed != null)
 								{
 									completed(this.Emptying);
@@ -175,7 +175,7 @@ namespace ATM
 						break;
 					default:
 						{
-							Sending.CallBack completed2 = Sending.Completed;
+							Token.Sending.CallBack completed2 = Token.Sending.Completed;
 							if (completed2 != null)
 							{
 								completed2(null);

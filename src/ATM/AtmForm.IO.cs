@@ -5,6 +5,11 @@ using Newtonsoft.Json;
 using io.api;
 using ATM.OtherForm;
 using ATM.Monitor;
+using static io.api.ioAction.Board;
+using static io.api.ioAction.Coin;
+using static io.api.ioAction.Bill;
+using static io.api.ioAction.Token;
+using static io.api.ioAction.Card;
 using Newtonsoft.Json.Linq;
 
 namespace ATM
@@ -47,14 +52,14 @@ namespace ATM
                         Version.IO_PRODUCT = reply.data["product"];
 
                         if (IO.Product != ProductType.ATM2_0)
-                            new Monitor.Event(Monitor.Event.Type.IO_PRODUCT_TYPE, d_command, 0);
+                            new ATM.Monitor.Event(ATM.Monitor.Event.Type.IO_PRODUCT_TYPE, d_command, 0);
                         break;
                     
                     
                     
                     
                     case API003: // 重置
-                        new Monitor.Event(Monitor.Event.Type.IO_RESET, d_command, 0);
+                        new ATM.Monitor.Event(ATM.Monitor.Event.Type.IO_RESET, d_command, 0);
 
                         Monitor.IO.Trigger(true, MultiLanguage.GetMessageDefault(62, MessageType.M));
 
@@ -106,9 +111,9 @@ namespace ATM
                         {
                             if (now.HasFlag(e))
                             {
-                                var event_type = Monitor.Event.TypeOf(e);
-                                if (event_type != Monitor.Event.Type.None)
-                                    new Monitor.Event(event_type, d_command, 0);
+                                var event_type = ATM.Monitor.Event.TypeOf(e);
+                                if (event_type != ATM.Monitor.Event.Type.NONE)
+                                    new ATM.Monitor.Event(event_type, d_command, 0);
                             }
                         }
 
@@ -130,7 +135,7 @@ namespace ATM
 
                     case API096: // IO Busy
                         Monitor.IO.Trigger(true, MultiLanguage.GetMessageDefault(59, MessageType.M));
-                        new Monitor.Event(Monitor.Event.Type.IO_POWER, d_command, 0);
+                        new ATM.Monitor.Event(ATM.Monitor.Event.Type.IO_POWER, d_command, 0);
                         Exchange.End();
                         break;
                     case API097: // IO Full
@@ -173,7 +178,7 @@ namespace ATM
 
 
                     case API101: // Bill In
-                        if (WaitingAttendant)
+                        if (Paused)
                         {
                             Web.Idle = WebUI.IdleStatus.Recounting;
                             IO.rejectNoteIn();
@@ -249,13 +254,13 @@ namespace ATM
                         IO.NoteIN.CheckVersion();
                         if (Initializing)
                             break;
-                        new Monitor.Event(Monitor.Event.Type.BILL_ACCEPTOR_RESET, d_command, 0);
+                        new ATM.Monitor.Event(ATM.Monitor.Event.Type.BILL_ACCEPTOR_RESET, d_command, 0);
                         if (Paused)
                             break;
                         DeviceOnOff(Web.CurrentPage);
                         break;
                     case API108: // Bill Error
-                        new Monitor.Event(Monitor.Event.Type.BILL_ACCEPTOR_ERROR, d_command, 0);
+                        new ATM.Monitor.Event(ATM.Monitor.Event.Type.BILL_ACCEPTOR_ERROR, d_command, 0);
                         string the_msg = reply.data["message"];
                         the_msg = Global.SeparateBy(the_msg, ' ');
                         Monitor.NoteIN.Trigger(true, the_msg);
@@ -296,7 +301,7 @@ namespace ATM
                             if (_err.HasFlag(MCU.ErrorCode.Printer_Sensor))
                             {
                                 Monitor.TokenOUT.Trigger(true, message_token);
-                                new Monitor.Event(Monitor.Event.Type.HOPPER_SENSOR, d_command, 0);
+                                new ATM.Monitor.Event(ATM.Monitor.Event.Type.HOPPER_SENSOR, d_command, 0);
                                 CallAttendant(message_token);
                             }
                             else
@@ -338,7 +343,7 @@ namespace ATM
                         if (int.Parse(reply.data["leak_count"]) > 0)
                         {
                             IO.clearTokenLeak();
-                            new Monitor.Event(Monitor.Event.Type.HOPPER_TOKEN_LEAK, d_command, 0);
+                            new ATM.Monitor.Event(ATM.Monitor.Event.Type.HOPPER_TOKEN_LEAK, d_command, 0);
                         }
                         break;
                     case API130: // Casher Sensor Trigger
@@ -470,6 +475,10 @@ namespace ATM
                 }
             }
         }
+
+        // 寫卡回報 (本地伺服器) 與讀卡錯誤 (網頁) 的指令
+        private const string API529 = "529";
+        private const string API530 = "530";
 
         /// <summary>
         /// IO 回傳的旗標字串 ("1"/"true") 轉為 bool

@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Linq;
+using io.api;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -33,8 +34,8 @@ namespace ATM
                     PrintFile = $"{AccountDay:yyyyMMdd}_Shift_{Shift.ID}.txt";
                     PrintTxt = folder + PrintFile;
                     File.WriteAllText(PrintTxt, "");
-                    string[] lines = { MultiLanguage.GetMessageDefault(122, MessageType.U).PadLeft(24), " " };
-                    File.AppendAllLines(PrintTxt, lines);
+                    string[] title = { MultiLanguage.GetMessageDefault(122, MessageType.U).PadLeft(24), " " };
+                    File.AppendAllLines(PrintTxt, title);
                     SumOf = Staff.Setting.GetSum().Shift;
                 }
                 else if (ini == EODini)
@@ -42,8 +43,8 @@ namespace ATM
                     PrintFile = $"{AccountDay:yyyyMMdd}_EOD.txt";
                     PrintTxt = folder + PrintFile;
                     File.WriteAllText(PrintTxt, "");
-                    string[] lines = { MultiLanguage.GetMessageDefault(123, MessageType.U).PadLeft(24), " " };
-                    File.AppendAllLines(PrintTxt, lines);
+                    string[] title = { MultiLanguage.GetMessageDefault(123, MessageType.U).PadLeft(24), " " };
+                    File.AppendAllLines(PrintTxt, title);
                     SumOf = Staff.Setting.GetSum().EOD;
                 }
 

@@ -8,6 +8,7 @@ using MultiLanguage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+using io.api;
 using System;
 using System.IO;
 using System.Linq;
@@ -148,7 +149,7 @@ namespace ATM
                 if (Monitor.NoteLevel.Triggered || Monitor.NoteIN.Triggered) flag_cash_level = 1;
                 if (Monitor.CoinLevel.Triggered || Monitor.CoinIN.Triggered) flag_cash_empty = 1;
                 if (Monitor.TokenLevel.Triggered) flag_token_level = 1;
-                if (Monitor.SensorIcon.StatusNow != Monitor.Status.Normal) flag_token_empty = 1;
+                if (Monitor.SensorIcon.StatusNow != ATM.Monitor.Status.Normal) flag_token_empty = 1;
                 if (Monitor.Printer.Triggered || Monitor.Paper.Triggered) flag_print = 1;
 
                 // status report

@@ -13,6 +13,7 @@ namespace ATM {
 	using System.Xml.XPath;
 	using System.Xml.Xsl;
 	using Sockets;
+	using Log;
 	public partial class WebUI {
 		#region Properties
 		

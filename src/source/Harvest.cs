@@ -1,3 +1,4 @@
+using io.api;
 using System;
 using System.Linq;
 using System.Collections.Generic;

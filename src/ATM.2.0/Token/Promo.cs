@@ -43,6 +43,14 @@ namespace Token
         internal bool Canceled => Status == Step.Completed && CashAccumulation == 0 && CashIncoming.Count == 0;
         internal bool Error => Status == Step.Error;
 
+        /// <summary>
+        /// 網頁顯示的促銷狀態：收金中或異常時為 Status，其餘為 0
+        /// </summary>
+        public int CalculateWebStatus()
+        {
+            return Incoming || Error ? (int)Status : 0;
+        }
+
         public Promo(uint target)
         {
             Target = target;

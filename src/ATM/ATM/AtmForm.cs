@@ -50,7 +50,7 @@ namespace ATM
 				x.action = "532";
 				x.data = data;
 				result = this.QueryServer(x);
-				if (this.Card != AtmForm.NoCard)
+				if (this.Card != this.NoCard)
 				{
 					this.Card.Transaction.Merge(result.data);
 				}

@@ -54,6 +54,15 @@ namespace ATM
     /// <summary>
     /// 語系訊息類別：M = Message, U = UI
     /// </summary>
+    /// <summary>
+    /// JsonFormat.CopyTo 合併方式
+    /// </summary>
+    public enum Set
+    {
+        Union,
+        Intersect
+    }
+
     public enum MessageType
     {
         M,

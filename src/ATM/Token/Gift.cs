@@ -152,7 +152,7 @@ namespace Token
                     token.unsent = this.Sending.Unsent;
                 }
                 string t = JsonConvert.SerializeObject(token, Formatting.Indented);
-                this.TokenFile = TokenUnsentLog.Write(t, file: file);
+                this.TokenFile = TokenUnsentLog.Write(t, filePath: file);
                 if (Sending.Status == Sending.Step.Done)
                 {
                     TokenLog.MoveFrom(this.TokenFile);

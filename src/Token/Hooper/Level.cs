@@ -6,6 +6,11 @@ namespace Token
 {
     public class Level
     {
+        public static explicit operator uint(Level level)
+        {
+            return level.Value;
+        }
+
         public static class Initial
         {
             public const UInt32 Max = 0xFFFFFFFF;

@@ -15,6 +15,7 @@ using WebAction = AtmAction;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperSocket.WebSocket;
+using static ATM.Global;
 
 
 namespace ATM

@@ -13,7 +13,6 @@ namespace ATM
     public delegate void NewException(Exception ex, System.Reflection.MethodBase method, params object[] args);
 
     static public NewException CatchException;
-    public enum Set { Union, Intersect }
     public JObject ToJObject()
     {
       try
