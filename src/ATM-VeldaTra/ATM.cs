@@ -274,10 +274,10 @@ namespace ATM
                 QueryShiftList();
                 QueryProductList();
                 QueryLanguageList();
-                GetTokenRule();
-                GetProductRule();
+                GetTokenRule(true);
+                GetProductRule(true);
                 GetGiftList();
-                GetMedia();
+                GetMedia(true);
 
                 if (Store.Length == 0 && !LocalServerSocket.Connected)
                 {
