@@ -106,7 +106,7 @@ namespace ATM
 												Token = this.Exchange.Rate[Cash].Token,
 												Point = this.Exchange.Rate[Cash].Point,
 												LuckyDraw = this.Exchange.Rate[Cash].LuckyDraw,
-												SerialNumber = Gift.Data["serial_number"].ToString(),
+												SerialNumber = Gift.Data["serial_number"]?.ToString(),
 												DateTime = this.Exchange.SaleTime,
 												Card = this.Card,
 												MachineSN = this.MachineSN,
@@ -172,6 +172,7 @@ namespace ATM
 						}
 						break;
 					case TokenFor.CANCEL_TOPUP:
+						System.IO.File.Delete(TokenINtxt); // 代幣已退回，不再補存
 						break;
 					default:
 						{

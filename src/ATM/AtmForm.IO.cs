@@ -87,9 +87,9 @@ namespace ATM
                                 // Door handle
                                 ClearError(MessageOf[error]);
                                 var alarm = Monitor.TokenOUT;
-                                if (alarm.Message.Contains(MessageOf[error]))
+                                if (alarm.Message.Contains(MessageOf[error].ToUpper()))
                                 {
-                                    alarm.Message = alarm.Message.Replace(MessageOf[error], "").Trim('\n').Trim('\r');
+                                    alarm.Message = alarm.Message.Replace(MessageOf[error].ToUpper(), "").Trim('\n').Trim('\r');
                                     if (alarm.Message.Length == 0)
                                         alarm.Trigger(false);
                                 }
@@ -234,6 +234,7 @@ namespace ATM
                         Monitor.NoteIN.Trigger(false);
                         break;
                     case API103: // Bill Rejected
+                        NoteAmount = 0;
                         Monitor.NoteIN.Trigger(false);
                         break;
                     case API104: // Bill Holding
@@ -370,7 +371,7 @@ namespace ATM
                             if (!Web.ScanWaiting)
                                 break;
 
-                            if (Web.CurrentPage == WebUI.Page.ScanReceiveCard && card_no == ReceiveCard?.Number)
+                            if (Web.CurrentPage == WebUI.Page.ScanReceiveCard && card_no == Card?.Number)
                             {
                                 Web.RejectCard(MultiLanguage.GetMessage(50, MessageType.M));
                                 return;
@@ -402,7 +403,6 @@ namespace ATM
                             if (Card != NoCard)
                             {
                                 dynamic write_reply_data = new JObject();
-                                write_reply_data.action = API529;
                                 write_reply_data.card_type = "1";
                                 write_reply_data.card_number = card.Number;
                                 write_reply_data.card_serno = card.SerialNumber;
@@ -412,6 +412,7 @@ namespace ATM
                                 write_reply_data.write_status = ok ? 2 : 1;
 
                                 dynamic write_reply = new JObject();
+                                write_reply.action = API529;
                                 write_reply.data = write_reply_data;
                                 Reply reply2 = QueryServer(write_reply);
 

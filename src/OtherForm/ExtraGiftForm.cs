@@ -18,11 +18,6 @@ namespace ATM.OtherForm
                 Add(new Label(), "Plays", 40, 130, 200, 40);
                 txtPlays = Add(new TextBox(), "1", 250, 130, 200, 40);
                 Add(new Button(), "Start", 480, 125, 150, 50).Click += btnStart_Click;
-                Add(new Button(), "Setting", 650, 125, 150, 50).Click += (s, e) =>
-                {
-                    Hide();
-                    MainForm.SettingForm.Show();
-                };
                 Add(new VirtualKeyboard { Target = txtPlays }, null, 40, 190, 640, 300);
             }
             catch (Exception ex)

@@ -1,23 +1,26 @@
 using System;
 using System.Drawing;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows.Forms;
 
 namespace ATM.OtherForm
 {
     /// <summary>
-    /// 設備測試前的密碼確認，正確時 DialogResult = OK
+    /// 設備測試前的密碼確認 (登入員工的密碼)，正確時 DialogResult = OK
     /// </summary>
     public class PasswordForm : Form
     {
-        public const string Password = "1234";
+        private Staff Staff { get; set; }
         private TextBox txtPassword = new TextBox { UseSystemPasswordChar = true, Bounds = new Rectangle(20, 20, 400, 40) };
         private Label labelMessage = new Label { ForeColor = Color.DarkRed, Bounds = new Rectangle(20, 70, 640, 30) };
 
-        public PasswordForm()
+        public PasswordForm(Staff staff)
         {
             try
             {
+                Staff = staff;
                 Text = "Password";
                 ClientSize = new Size(680, 420);
                 FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -33,7 +36,7 @@ namespace ATM.OtherForm
             }
             catch (Exception ex)
             {
-                AtmForm.NewException?.Invoke(ex, MethodBase.GetCurrentMethod());
+                AtmForm.NewException?.Invoke(ex, MethodBase.GetCurrentMethod(), staff);
             }
         }
 
@@ -41,7 +44,9 @@ namespace ATM.OtherForm
         {
             try
             {
-                if (txtPassword.Text == Password)
+                // 員工名單的密碼為 MD5
+                byte[] hash_md5 = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(txtPassword.Text));
+                if (string.Equals(BitConverter.ToString(hash_md5).Replace("-", ""), Staff?.Password, StringComparison.OrdinalIgnoreCase))
                 {
                     DialogResult = DialogResult.OK;
                     return;

@@ -135,6 +135,7 @@ namespace ATM {
                         loginForm.ShowDialog();
                         //If login success
                         LogonSuccess = loginForm.UserLogged != null;
+                        if (LogonSuccess) Staff = loginForm.UserLogged;
                     }
                     //If Staff Set
                     if (LogonSuccess) {

@@ -198,6 +198,7 @@ namespace Peers
                     c.Async = true;
                     return Ok(a, r);
                 case "006":
+                    if (!(d["payments"] is JArray paid) || paid.Count == 0) return Fail(a, 1, "No payments.");
                     return Ok(a, Sale(d));
                 case "011":
                     var by = (string)d["login_by"] == "2" ? "card_number" : "account";

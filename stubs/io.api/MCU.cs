@@ -410,7 +410,8 @@ namespace io.api
                         Tokens--;
                         Sent++;
                         TokenOUT.TokenAccumulation++;
-                        Raise("124", Data("value", Sent, "completed", false, "error_code", 0));
+                        if (Sent < count) // the last token is told by the 124 that completes
+                            Raise("124", Data("value", Sent, "completed", false, "error_code", 0));
                     }
                     var error = Sent < count ? ErrorCode.OutOfToken : 0;
                     Raise("124", Data("value", Sent, "completed", true, "error_code", (int)error));

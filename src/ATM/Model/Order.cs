@@ -22,7 +22,7 @@ namespace ATM
         public string created_at { get; set; }
         public string shift_id { get; set; }
         public string account_day { get; set; }
-        public string sale_number { get; set; }
+        public string sale_number { get; set; } = "";
         public string card_number { get; set; }
         public string card_serno { get; set; }
         public string last_code { get; set; }

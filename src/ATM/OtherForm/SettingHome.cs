@@ -414,7 +414,7 @@ namespace ATM.OtherForm
         {
             try
             {
-                PasswordForm form = new PasswordForm();
+                PasswordForm form = new PasswordForm(MainForm.Staff);
                 form.ShowDialog();
                 if (form.DialogResult == DialogResult.OK)
                     Open(new EquipmentForm(MainForm), sender);

@@ -139,7 +139,7 @@ namespace ATM
                                                 Task.Delay(nextWait * 1000).Wait();
                                             }
                                         };
-                                        Global.RunOne(Ping, func);
+                                        Ping = Global.RunOne(Ping, func);
                                         break;
                                 }
                             }

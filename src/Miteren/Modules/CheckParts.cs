@@ -63,6 +63,8 @@ namespace Miteren
 				SerialNumberOf[PartType.IO_BOARD] = mcu.SerialNumber;
 				SerialNumberOf[PartType.ATM_MACHINE] = atm.MachineSN;
 
+				try // WMI 只有 Windows 主機才有：取不到時序號留空，其餘零件照送
+				{
 				foreach (ManagementBaseObject baseboard in queryBaseBoard.Get())
 				{
 					SerialNumberOf[PartType.ATM_MAIN_BOARD] = baseboard["SerialNumber"].ToString();
@@ -74,6 +76,11 @@ namespace Miteren
 				foreach (ManagementBaseObject hdd in queryHDD.Get())
 				{
 					SerialNumberOf[PartType.HDD] = hdd.GetPropertyValue("SerialNumber").ToString();
+				}
+				}
+				catch (Exception ex)
+				{
+					CatchException?.Invoke(ex, MethodBase.GetCurrentMethod(), atm);
 				}
 
 				data = new Data()
