@@ -124,7 +124,12 @@ public class AtmFixture : IDisposable
     /// <summary>Raises an input of the IO board (its stand-in listens on 127.0.0.1:7171).</summary>
     public void Board(string action, object data = null)
     {
-        if (board == null) board = new TcpClient("127.0.0.1", 7171);
+        if (board == null)
+        {
+            board = new TcpClient("127.0.0.1", 7171);
+            var echo = board.GetStream(); // the board echoes what it sends: keep reading so it never blocks
+            new Thread(() => { try { while (echo.Read(new byte[4096], 0, 4096) > 0) { } } catch (IOException) { } }) { IsBackground = true }.Start();
+        }
         var line = new JObject { ["action"] = action, ["data"] = data == null ? new JObject() : JObject.FromObject(data) };
         byte[] bytes = System.Text.Encoding.UTF8.GetBytes(line.ToString(Newtonsoft.Json.Formatting.None) + "\n");
         board.GetStream().Write(bytes, 0, bytes.Length);
