@@ -25,13 +25,19 @@ public class AtmFixture : IDisposable
     readonly Thread ui;
     TcpClient board;
 
-    public AtmFixture()
+    /// <summary>The dialog the start showed behind the check before MachineInfoForm, if any (answered by the fixture).</summary>
+    public string StartDialog { get; private set; }
+
+    public AtmFixture() : this(false) { }
+
+    /// <param name="serverDrops">no store known, and the local server drops after the check, before the lists</param>
+    protected AtmFixture(bool serverDrops)
     {
         Env.Init();
         Config.Debug.Enabled.Set(true);
         Config.Debug.UUID.Set("UUID-TEST");
         Config.Debug.MachineSN.Set("SN-TEST");
-        Config.Debug.Store.Set("Demo Store");
+        Config.Debug.Store.Set(serverDrops ? "" : "Demo Store");
         Config.LocalServer.IP.Set("127.0.0.1");
         Config.LocalServer.Port.Set(ServerPort);
         Config.Miteren.Origin.Set("http://127.0.0.1:" + MiterenPort);
@@ -71,12 +77,31 @@ public class AtmFixture : IDisposable
             check.Show();
             Call("AlginCenter", check, 0, 0);
             Atm.InitialCheck = Call<CheckResult>("DeviceCheckProc", check);
+        });
+        var staff = System.Threading.Tasks.Task.Run(() => serverDrops ? StaffAtStart() : null);
+        if (serverDrops)
+        {
+            Server.Stop();
+            Wait(() => !Atm.LocalServerSocket.Connected, 10000);
+        }
+        OnUi(() =>
+        {
             foreach (string list in new[] { "QueryCardLevelList", "QueryStaffList", "QueryShiftList", "QueryProductList", "QueryLanguageList" })
                 Call(list);
             Atm.GetTokenRule(true);
             Atm.GetProductRule(true);
             Atm.GetGiftList();
             Atm.GetMedia(true);
+            if (Atm.Store.Length == 0 && !Atm.LocalServerSocket.Connected)
+            {
+                ATM.OtherForm.AtmDialog.Show(Atm.MultiLanguage.GetMessageDefault(79, MessageType.M), MessageBoxButtons.OK);
+                Atm.SettingForm.Show();
+                Atm.SettingForm.Open(new ATM.OtherForm.MachineInfoForm(Atm));
+            }
+        });
+        StartDialog = staff.Result;
+        OnUi(() =>
+        {
             Atm.Web = new WebUI(Atm);
             Atm.Web.CatchNewException += Atm.CatchException;
             Atm.Web.HomePage = (WebUI.Page)Config.WebUI.HomePage.Get();
@@ -92,6 +117,16 @@ public class AtmFixture : IDisposable
             Atm.StatusReport();
             Atm.Initializing = false;
         });
+    }
+
+    /// <summary>The staff at a start with no store: answer the dialog, see MachineInfoForm, leave it (Back). Returns the dialog's text.</summary>
+    string StaffAtStart()
+    {
+        string text = Env.AnswerDialog();
+        Form info = null;
+        Wait(() => { try { return (info = Application.OpenForms.OfType<ATM.OtherForm.MachineInfoForm>().FirstOrDefault(x => x.Visible)) != null; } catch (InvalidOperationException) { return false; } }, 10000);
+        info.Invoke((Action)(() => info.Controls.OfType<Button>().First(b => b.Text == "Back").PerformClick()));
+        return text;
     }
 
     public void OnUi(Action action) => Atm.Invoke(action);

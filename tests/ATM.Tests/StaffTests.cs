@@ -320,7 +320,7 @@ public class StaffTests
         f.Page.Hello(1);
         AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Home);
         f.Page.Send($"{{\"action\":\"{AtmAction.HomeClick}\",\"function\":{(int)WebUI.Button.BuyToken}}}");
-        AtmFixture.Wait(() => f.Atm.IO.NoteIN.Enabled);
+        AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.BuyToken && f.Atm.IO.NoteIN.Enabled);
         f.Board("101", new { value = note });
     }
 
@@ -354,6 +354,40 @@ public class StaffTests
         Click(home, "Start Service");
         AtmFixture.Wait(() => !f.Atm.OutOfService && !f.Atm.Paused);
         Thread.Sleep(2500);
+        Back(home);
+    }
+
+    [Fact]
+    public void TokenMakeupPlaysTheGameLeftOnAnOrder()
+    {
+        Buy("1000", "1000");
+        AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Game, 15000);
+        string order = Newest(f.Atm.Exchange.OrderLog.GetFolderOfToday());
+        f.Page.Hello(1); // the customer left the game
+        AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Home);
+        var home = Enter();
+        Click(home, "Token Makeup");
+        var makeup = Shown<TokenMakeupForm>();
+        Assert.Contains(order, All(makeup).OfType<DataGridView>().First().Rows[0].Cells.Cast<DataGridViewCell>().Select(c => c.Value?.ToString()));
+        Click(makeup, "Send Tokens");
+        Assert.Equal("This order has games to play. Play them now?", Answer("Yes"));
+        AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Game, 10000);
+        uint level = f.Atm.TokenLevel.Value;
+        foreach (string action in new[] { AtmAction.GetGiftList, AtmAction.GetGift, AtmAction.ShowGift })
+        {
+            int from = f.Page.Received.Count;
+            f.Page.Send($"{{\"action\":\"{action}\"}}");
+            JObject reply = f.Page.WaitFor(action, 5000, from);
+            if (action == AtmAction.GetGift) level -= (uint)reply["data"]["token"];
+        }
+        AtmFixture.Wait(() => f.Atm.TokenLevel.Value == level && f.Atm.CurrentSending.Status == Token.Sending.Step.Done); // the prize
+        f.Page.Send($"{{\"action\":\"{AtmAction.GameOver}\"}}"); // the order's tokens follow, the makeup form shows again
+        AtmFixture.Wait(() => !File.Exists(order), 15000);
+        Assert.Equal(120, (int)JObject.Parse(File.ReadAllText(Newest("Token", Path.GetFileName(order))))["sent"]);
+        makeup = Shown<TokenMakeupForm>();
+        AtmFixture.Wait(() => Btn(makeup, "Back").Enabled);
+        Back(makeup);
+        AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Home);
         Back(home);
     }
 
@@ -441,6 +475,7 @@ public class StaffTests
         string com = Path.Combine(Env.Dir, "printer");
         var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={com} pty,raw,echo=0,link={com}-dev") { UseShellExecute = false });
         var printer = new Peers.Printer(com + "-dev");
+        JToken gifts = null;
         try
         {
             AtmFixture.Wait(() => File.Exists(com) && File.Exists(com + "-dev"));
@@ -475,12 +510,31 @@ public class StaffTests
             // a point receipt: 500 buys 55 tokens and 5 points
             Buy("500", "1000");
             Assert.Contains("點數: 5", printer.WaitReceipt(2, 15000));
+            // a gift receipt: 1000 plays the game, whose only prize left is the Teddy Bear
+            lock (f.Server.Data)
+            {
+                gifts = f.Server.Data["raffles"][0]["gifts"].DeepClone();
+                foreach (JObject gift in f.Server.Data["raffles"][0]["gifts"]) gift["quantity"] = (int)gift["token"] > 0 ? 0 : 1;
+            }
+            Buy("1000", "1000");
+            AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Game, 15000);
+            foreach (string action in new[] { AtmAction.GetGiftList, AtmAction.GetGift, AtmAction.ShowGift })
+            {
+                int from = f.Page.Received.Count;
+                f.Page.Send($"{{\"action\":\"{action}\"}}");
+                Assert.NotNull(f.Page.WaitFor(action, 5000, from));
+            }
+            AtmFixture.Wait(() => { lock (printer.Receipts) return printer.Receipts.Any(r => r.Contains("Teddy Bear")); }, 15000);
+            uint level = f.Atm.TokenLevel.Value;
+            f.Page.Send($"{{\"action\":\"{AtmAction.GameOver}\"}}");
+            AtmFixture.Wait(() => f.Atm.TokenLevel.Value == level - 120, 15000);
         }
         finally
         {
             Config.Printer.Enabled.Set(false);
             Config.Printer.TargetEOD.Set(WinPosPrinter.Target.LOCAL_SERVER.ToString());
             Config.IOBoard.FetchLightSec.Set(15);
+            if (gifts != null) lock (f.Server.Data) f.Server.Data["raffles"][0]["gifts"] = gifts;
             f.OnUi(() => { f.Atm.Printer?.Close(); f.Set("Printer", null); });
             printer.Stop();
             socat.Kill();

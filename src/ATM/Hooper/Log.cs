@@ -90,6 +90,7 @@ namespace Token
                 path = path + @"\" + date.Year.ToString();
                 path = path + @"\" + date.Month.ToString("D2");
                 path = path + @"\" + date.Day.ToString("D2");
+                Directory.CreateDirectory(path); // 當日尚無紀錄時, 補點與遊戲補玩仍可列出檔案
             }
             catch (Exception ex)
             {
