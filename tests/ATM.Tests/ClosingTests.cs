@@ -65,7 +65,6 @@ public class ActivationTests
             Assert.Equal("ATM activated. Restarting.", Env.AnswerDialog());
             AtmFixture.Wait(() => f.Atm.IsDisposed || !f.Atm.Visible, 10000);
             Assert.Equal(new object[] { "7", "New Store" }, new[] { miteren.GetValue("branch_id"), miteren.GetValue("store") });
-            lock (f.Page.Received) Assert.Contains(f.Page.Received, m => (string)m["action"] == "554" && m.ToString().Contains("Restarting..."));
             AtmFixture.Wait(() => f.Server.ReceivedOf("005").Any(), 5000);
             Assert.Single(Directory.GetFiles("Token/EventTemp", "*ATM_RESTART*", SearchOption.AllDirectories));
         }

@@ -61,11 +61,13 @@ public class LinkTests
     }
 
     [Fact]
-    public void LocalServerDropIsReconnectedLoggedInAgainAndPingedOnce()
+    public void LocalServerDropReadsListsFromFilesThenReconnectsAndPingsOnce()
     {
         int logins = f.Server.ReceivedOf("004").Count;
         f.Server.Stop();
         AtmFixture.Wait(() => f.Atm.Monitor.LocalServer.Triggered);
+        // meanwhile a list is read back from the file its last answer was written to
+        Assert.Equal(f.Server.Data["staff"].Select(x => (string)x["account"]), f.Atm.QueryStaffList().Select(x => x.Account));
         f.Server.Start();
         AtmFixture.Wait(() => f.Server.ReceivedOf("004").Count > logins && !f.Atm.Monitor.LocalServer.Triggered && f.Atm.LocalServerSyncSocket.Connected, 15000);
         Assert.True(f.Atm.QueryServer(new JObject { ["action"] = "013" }).success);
