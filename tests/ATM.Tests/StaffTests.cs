@@ -42,8 +42,12 @@ public class StaffTests
 
     static Button Btn(Control parent, string text) => All(parent).OfType<Button>().First(c => c.Text == text);
 
-    /// <summary>Clicks a button as the staff do, without waiting (a click may open a modal form).</summary>
-    void Click(Control parent, string text) => f.Atm.BeginInvoke((Action)(() => Btn(parent, text).PerformClick()));
+    /// <summary>Clicks a button as the staff do, once they see it, without waiting (a click may open a modal form).</summary>
+    void Click(Control parent, string text)
+    {
+        AtmFixture.Wait(() => Btn(parent, text).Visible && Btn(parent, text).Enabled);
+        f.Atm.BeginInvoke((Action)(() => Btn(parent, text).PerformClick()));
+    }
 
     /// <summary>Taps a text box (null: the keyboard's target) and types on the form's on-screen keyboard.</summary>
     void Type(Form form, string text, string box = null) => f.OnUi(() =>
