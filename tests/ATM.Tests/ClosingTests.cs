@@ -66,7 +66,7 @@ public class ActivationTests
             AtmFixture.Wait(() => f.Atm.IsDisposed || !f.Atm.Visible, 10000);
             Assert.Equal(new object[] { "7", "New Store" }, new[] { miteren.GetValue("branch_id"), miteren.GetValue("store") });
             AtmFixture.Wait(() => f.Server.ReceivedOf("005").Any(), 5000);
-            Assert.Single(Directory.GetFiles("Token/EventTemp", "*ATM_RESTART*", SearchOption.AllDirectories));
+            AtmFixture.Wait(() => Directory.GetFiles("Token", "*ATM_RESTART*", SearchOption.AllDirectories).Length == 1); // EventTemp, or EventLog once reported
         }
         finally
         {
