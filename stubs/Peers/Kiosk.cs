@@ -1,9 +1,10 @@
 // Stands in for the kiosk web page that Chrome shows in the shop: a websocket client of the ATM that
-// keeps and prints every message, answers a 502 redirect with the Hello of the new page as the page
-// does, and sends the actions given to it.
+// keeps and prints every message, answers a 502 redirect with the Hello of the new page once that
+// page has loaded (LoadMs later) as the page does, and sends the actions given to it.
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WebSocketSharp;
@@ -16,6 +17,7 @@ namespace Peers
         public string HelloAction { get; set; } = "500";
         public string Version { get; set; } = "kiosk-1.0";
         public int HomePage { get; set; } = 1;
+        const int LoadMs = 300;
         public int Page { get; private set; }
         public Action<string> Log { get; set; }
         public List<JObject> Received { get; } = new List<JObject>();
@@ -88,7 +90,7 @@ namespace Peers
                 Received.Add(message);
                 Monitor.PulseAll(Received);
             }
-            if ((string)message["action"] == "502" && int.TryParse((string)message["redirect_to"], out var page)) Hello(page);
+            if ((string)message["action"] == "502" && int.TryParse((string)message["redirect_to"], out var page)) Task.Delay(LoadMs).ContinueWith(t => Hello(page));
         }
     }
 }

@@ -26,12 +26,12 @@ namespace SuperSocket.WebSocket
         public event Action<WebSocketSession, string> NewMessageReceived;
         public event Action<WebSocketSession, CloseReason> SessionClosed;
 
-        // Listens on ws://ip:port/ (the page connects to the root path).
+        // Listens on ws://ip:port/ (the page connects to the root path). Like SuperSocket, it sweeps no idle sessions.
         public bool Setup(string ip, int port)
         {
             try
             {
-                server = new WebSocketSharp.Server.WebSocketServer(IPAddress.Parse(ip), port);
+                server = new WebSocketSharp.Server.WebSocketServer(IPAddress.Parse(ip), port) { KeepClean = false };
                 server.AddWebSocketService<Behavior>("/", b => b.Owner = this);
                 return true;
             }

@@ -112,6 +112,15 @@ public class CustomerTests
         Assert.Equal(0, (int)hello["data"]["status"]["server"]);
         Assert.NotNull(hello["data"]["media"]);
 
+        f.Atm.Web.IdleSec = 1;
+        try
+        {
+            Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.Check }, WebUI.Page.Scan);
+            Assert.Equal(5, (int)Wait(AtmAction.ShowError)["code"]);
+            At(WebUI.Page.Home);
+        }
+        finally { f.Atm.Web.IdleSec = 300; }
+
         Send(AtmAction.SelectLanguage, new { language_id = 2 });
         Assert.NotNull(Wait(AtmAction.SelectLanguage)["data"]["media"]);
         Assert.Equal(2, f.Atm.Language.id);
@@ -120,15 +129,6 @@ public class CustomerTests
         Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.BuyToken }, WebUI.Page.BuyToken);
         AtmFixture.Wait(() => f.Atm.IO.NoteIN.Enabled && f.Atm.IO.CoinIN.Enabled);
         Assert.NotNull(f.Page.WaitFor("510", 0, from));
-
-        f.Atm.Web.IdleSec = 1;
-        try
-        {
-            Hello((int)WebUI.Page.Scan);
-            Assert.Equal(5, (int)Wait(AtmAction.ShowError)["code"]);
-            At(WebUI.Page.Home);
-        }
-        finally { f.Atm.Web.IdleSec = 300; }
     }
 
     [Fact]
@@ -147,7 +147,8 @@ public class CustomerTests
         AtmFixture.Wait(() => Orders(f.Atm.Upload.TEMP).Length == temp + 1);
         var order = JObject.Parse(File.ReadAllText(Orders(f.Atm.Upload.TEMP).Max()));
         Assert.Equal(new[] { 100, 10, 0 }, new[] { (int)order["cash"], (int)order["sent"], (int)order["unsent"] });
-        Assert.Contains(f.Server.ReceivedOf("006").Skip(orders), o => (string)o["data"]["created_at"] == (string)order["created_at"]);
+        JObject upload = f.Server.ReceivedOf("006").Skip(orders).First(o => (string)o["data"]["created_at"] == (string)order["created_at"]);
+        Assert.Equal(100, (int)upload["data"]["sale_total"]);
         Assert.StartsWith("S", (string)order["sale_number"]);
         Assert.Equal(bills + 1, Ini(f.Atm.EODini, "BILLS", "100"));
         Assert.Equal(shift + 100, Ini(f.Atm.ShiftIni, "BILLS", "TOTAL"));

@@ -52,9 +52,6 @@ namespace ATM
     }
 
     /// <summary>
-    /// 語系訊息類別：M = Message, U = UI
-    /// </summary>
-    /// <summary>
     /// JsonFormat.CopyTo 合併方式
     /// </summary>
     public enum Set
@@ -63,6 +60,9 @@ namespace ATM
         Intersect
     }
 
+    /// <summary>
+    /// 語系訊息類別：M = Message, U = UI
+    /// </summary>
     public enum MessageType
     {
         M,

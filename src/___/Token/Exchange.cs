@@ -535,6 +535,7 @@ namespace Token
                     case Pay.Cash: // 現金購買 帶進充值訂單
                         uint cash = payment.amount;
                         order.cash = cash;
+                        order.sale_total = cash;
                         order.token = Rate[cash].Token;
                         order.point = Rate[cash].Point;
                         order.lucky_draw = Rate[cash].LuckyDraw;
