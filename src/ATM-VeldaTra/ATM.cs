@@ -181,7 +181,7 @@ namespace ATM
             }
             catch (Exception e)
             {
-                Log.Write(e.Message, MethodBase.GetCurrentMethod().Name);
+                Log?.Write(e.Message, MethodBase.GetCurrentMethod().Name);
                 if (isClosing) return;
                 MessageBox.Show(this, e.Message, MethodBase.GetCurrentMethod().Name);
             }

@@ -46,7 +46,7 @@ namespace ATM
                 var data = JObject.Parse(File.ReadAllText(file));
                 if (data.ContainsKey("day_order_number"))
                 {
-                    var sn = data?["card_serno"].ToString() ?? "";
+                    var sn = data?["card_serno"]?.ToString() ?? "";
                     var cash = Convert.ToInt32(data?["cash"] ?? "0");
                     if (sn.Length == 0 || cash == 0)
                     {
@@ -250,7 +250,7 @@ namespace ATM
             try
             {
                 if(!reply.success) { return; }
-                WebClient client = new WebClient();
+                using WebClient client = new WebClient();
                 var languages = (JArray)reply.data["languages"];
                 for (int i = 0; i < languages.Count; i++)
                 {
@@ -278,7 +278,7 @@ namespace ATM
                                 File.Delete(fileName);
                             }
 
-                            var file = fileName.Substring(fileName.LastIndexOf("Media"));
+                            var file = fileName.Substring(fileName.LastIndexOf("Media/"));
                             media.photo = $"http://localhost:{WebUI.Port}/{file}";
                         }
                     });

@@ -391,7 +391,7 @@ namespace ATM
                             bool write_error = StringToBool(reply.data["write_error"]);
                             bool check_error = StringToBool(reply.data["write_check_failed"]);
 
-                            ok = !no_echo & !no_open & !id_different & !sn_different & !write_error;
+                            ok = !no_echo & !no_open & !id_different & !sn_different & !write_error & !check_error;
 
                             MemberCard card = NoCard;
                             if (Web?.CurrentPage == WebUI.Page.ScanReceiveCard)
@@ -400,7 +400,7 @@ namespace ATM
                                 card = Card;
 
                             // Write Back Reply
-                            if (Card != NoCard)
+                            if (card != NoCard)
                             {
                                 dynamic write_reply_data = new JObject();
                                 write_reply_data.card_type = "1";

@@ -45,6 +45,7 @@ namespace ATM
                 }
                 catch (Exception ex)
                 {
+                    Value = defaultValue;
                     CatchException(ex, MethodBase.GetCurrentMethod(), defaultValue);
                 }
                 return Value;

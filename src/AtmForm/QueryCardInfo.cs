@@ -53,8 +53,8 @@ namespace ATM
                     card.LastCode = stask.data.last_code;
                     card.ScanLogID = stask.data.card_scan_log_id;
                     card.Transaction.ID = stask.data.transaction_id;
-                    card.Transaction.Number = stask.data.Transactio_number;
-                    card.Transaction.LogID = stask.data.Transactio_log_id;
+                    card.Transaction.Number = stask.data.transaction_number;
+                    card.Transaction.LogID = stask.data.transaction_log_id;
                 }
 
                 if (Web != null && toWeb)

@@ -194,7 +194,7 @@ namespace ATM {
                     if (Config.CardReader.Enabled == false) TurnOn[IO.Reader] = false;
                     if (Config.TokenIN.Enabled == false) TurnOn[IO.TokenIN] = false;
                     if (InitialCheck?.CoinAcceptor == false) TurnOn[IO.CoinIN] = false;
-                    else if (InitialCheck?.BillAcceptor == false) TurnOn[IO.NoteIN] = false;
+                    if (InitialCheck?.BillAcceptor == false) TurnOn[IO.NoteIN] = false;
                     #endregion
                     foreach (api.Device device in TurnOn.Keys) {
                         //---變更---

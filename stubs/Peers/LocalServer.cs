@@ -288,7 +288,7 @@ namespace Peers
                     var list = Draws.Where(x => x["confirm_at"] != null);
                     if ((string)d["order"]?["direction"] != "asc") list = list.Reverse();
                     int limit = (int?)d["limit"] ?? 0, offset = (int?)d["offset"] ?? 0;
-                    if (limit > 0) list = list.Skip(offset).Take(limit);
+                    list = list.Skip(offset).Take(limit);
                     return Ok(a, new JObject { ["winners"] = new JArray(list.Select(x => x.DeepClone())) });
                 case "552":
                 case "553":

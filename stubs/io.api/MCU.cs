@@ -66,6 +66,7 @@ namespace io.api
         protected uint Tokens = 1000, Sent, Asked;
         protected string Note;
         protected readonly object Dispensing = new object();
+        protected Dictionary<string, string> NextWrite;
         readonly Dictionary<string, string> state = Data("error_code", 0, "cover_upper", false, "cover_lower", false,
             "bill_door", false, "coin_out_door", false, "no_key", false, "button", false);
         static readonly Dictionary<string, string[]> Defaults = new Dictionary<string, string[]>
@@ -267,6 +268,9 @@ namespace io.api
                 case "103":
                     Note = null;
                     break;
+                case "next_write": // the flags of the 142 that answers the next card write, e.g. a failed write check
+                    NextWrite = data;
+                    return;
                 case "129":
                     if (data.TryGetValue("leak_count", out v))
                         Leak = int.Parse(v);
@@ -371,7 +375,8 @@ namespace io.api
         public void writeCardData(byte[] data)
         {
             Cmd(GetCurrentMethod(), data);
-            Raise("142");
+            Raise("142", NextWrite);
+            NextWrite = null;
         }
 
         public void turnOn(ioComponent.Flag flag)

@@ -170,9 +170,18 @@ public class CustomerTests
         Assert.Equal(said + 1, BoardSaid("writeCardData(04A1B2C3"));
         JObject write = f.Server.ReceivedOf("529")[writes];
         Assert.Equal(new[] { "04A1B2C3", "2" }, new[] { (string)write["data"]["card_number"], (string)write["data"]["write_status"] });
+        int written = f.Server.ReceivedOf("529").Count;
+        f.Board("142"); // a late write reply on the CheckCard page: no card was written there
         mark = from;
         f.Board("143");
         Assert.False((bool)Wait("530")["success"]);
+        Assert.Equal(written, f.Server.ReceivedOf("529").Count);
+        f.Board("next_write", new { write_check_failed = "true" }); // the next write fails the board's check
+        Home();
+        Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.Check }, WebUI.Page.Scan);
+        Card("04A1B2C3", WebUI.Page.Unknown);
+        AtmFixture.Wait(() => f.Server.ReceivedOf("529").Count > written);
+        Assert.Equal("1", (string)f.Server.ReceivedOf("529").Last()["data"]["write_status"]);
     }
 
     [Fact]
@@ -211,6 +220,30 @@ public class CustomerTests
         Assert.Equal(topup + 3, Ini(f.Atm.ShiftIni, "TOKENS", "TOPUP"));
         Assert.Equal(1003u, f.Atm.TokenLevel.Value);
         Assert.False(File.Exists("Token/TokenIN.txt"));
+
+        // a top-up over the card's maximum is refused and not counted; its retry back home counts once
+        Home();
+        Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.TopUp }, WebUI.Page.StorageType);
+        Send(AtmAction.SelectStorage, new { storage_type = (int)WebUI.Storage.Token }, WebUI.Page.Scan);
+        Card("04D4E5F6", WebUI.Page.TokenToCard);
+        AtmFixture.Wait(() => f.Atm.IO.TokenIN.Enabled);
+        JToken card = f.Server.Data["cards"].First(x => (string)x["card_number"] == "04D4E5F6");
+        int maximum = (int)card["token_maximum"];
+        try
+        {
+            lock (f.Server.Data) card["token_maximum"] = card["token"];
+            mark = from = f.Page.Received.Count;
+            f.Board("120");
+            Wait(AtmAction.ShowTokenToCard);
+            AtmFixture.Wait(() => File.Exists("Token/TokenIN.txt"));
+            Send(AtmAction.TokenToCard);
+            Assert.Equal(7, (int)Wait(AtmAction.ShowError)["code"]);
+            Assert.Equal(topup + 3, Ini(f.Atm.ShiftIni, "TOKENS", "TOPUP"));
+        }
+        finally { lock (f.Server.Data) card["token_maximum"] = maximum; }
+        Home();
+        AtmFixture.Wait(() => !File.Exists("Token/TokenIN.txt"));
+        Assert.Equal(topup + 4, Ini(f.Atm.ShiftIni, "TOKENS", "TOPUP"));
     }
 
     [Fact]
@@ -308,8 +341,10 @@ public class CustomerTests
             mark = from = f.Page.Received.Count;
             f.OnUi(() => Assert.Equal(100u, Token.Promo.Load().CashAccumulation)); // Promo.txt, as at start
             At(WebUI.Page.Promo);
+            Config.IOBoard.Currency.Set("NT"); // no such currency: the default is used and written back
             Send(AtmAction.UpdateCurrency);
             Assert.Contains("100", (string)Wait(AtmAction.ShowDialog)["data"]["text"]);
+            Assert.Equal("TRY_2005", Config.IOBoard.Currency.Get());
             Send(AtmAction.DialogOnClick, new { data = new { click = (int)WebUI.DialogButton.OK } });
             JObject sent = Wait(AtmAction.TokenSent);
             while (!(bool)sent["data"]["completed"]) sent = Wait(AtmAction.TokenSent);

@@ -161,6 +161,30 @@ public class LinkTests
     }
 
     [Fact]
+    public void ClearingTheFirstOfTwoPausesShowsTheOther()
+    {
+        Ready();
+        const string error = "IO error. Please call the attendant.";
+        try
+        {
+            f.Board("124", new { value = "0", completed = "true", error_code = ((int)io.api.MCU.ErrorCode.Printer_Sensor).ToString() });
+            AtmFixture.Wait(() => f.Atm.Paused);
+            f.Board("097");
+            AtmFixture.Wait(() => Pause.MessageList.Contains(error) && Pause.List.Count == 2);
+            int from = f.Page.Received.Count;
+            f.Board("124", new { value = "0", completed = "true", error_code = "0" });
+            AtmFixture.Wait(() => PageGot(from, "556", x => (string)x["data"]["sub_title"] == error));
+            Assert.Equal(new[] { error }, Pause.MessageList);
+        }
+        finally
+        {
+            f.OnUi(() => f.Atm.Monitor.TokenOUT.Trigger(false));
+            f.Board("001");
+            AtmFixture.Wait(() => !f.Atm.Paused && f.Atm.TokenOnSale);
+        }
+    }
+
+    [Fact]
     public void LevelsAreCountedOnTokensOutAndCashInAndKeptInTheIni()
     {
         Ready();

@@ -81,8 +81,8 @@ namespace ATM
 					action = "536",
 					data = new
 					{
-						limit = "0",
-						offset = "10",
+						limit = amount.ToString(),
+						offset = "0",
 						order = new { column = "id", direction = "desc" }
 					}
 				};
@@ -288,7 +288,7 @@ namespace ATM
 				{
 					int num = Pause.List.IndexOf(pause);
 					Pause.List.Remove(pause);
-					if (num == 0)
+					if (num == 0 && Pause.List.Count == 0)
 					{
 						this.StartService();
 					}

@@ -132,7 +132,7 @@ namespace ATM
                                 // 放慢log上傳速度，避免跟主程式競爭socket傳輸資源
                                 Task.Delay(1000).Wait();
                             }
-                            logs = Directory.GetFiles(Temp.Folder);
+                            logs = Directory.GetFiles(Temp.Folder, "*", SearchOption.AllDirectories);
                         }
                     }
                 };

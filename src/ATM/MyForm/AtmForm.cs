@@ -15,8 +15,6 @@ namespace ATM {
     public partial class AtmForm : Form {
         public void TokenToCard() {
             try {
-                ShiftIni.AddInteger("TOKENS", "TOPUP", (int)TokenIN);
-                EODini.AddInteger("TOKENS", "TOPUP", (int)TokenIN);
                 dynamic token_to_member = new JObject();
                 token_to_member.action = "523";
                 token_to_member.data = new JObject();
@@ -42,6 +40,8 @@ namespace ATM {
                 token_to_member.data.created_at = DateTime.Now.ToString(Global.TimeFormat);
                 dynamic result = this.QueryServer(token_to_member);
                 if (result.success) {
+                    ShiftIni.AddInteger("TOKENS", "TOPUP", (int)TokenIN);
+                    EODini.AddInteger("TOKENS", "TOPUP", (int)TokenIN);
                     if (Web.StorageType == WebUI.Storage.Cash) {
                         result.action = "513";
                     }

@@ -132,7 +132,7 @@ namespace ATM
                 Exchange.Game = new Game(order.game);
                 Exchange.Game.LeftChance -= giftLogs.Count;
                 Exchange.Game.GiftLogs = giftLogs;
-                PlayGame(order.game);
+                PlayGame(Exchange.Game.LeftChance);
 
             }
             catch (Exception ex)
@@ -195,6 +195,7 @@ namespace ATM
             }
             catch (Exception ex)
             {
+                reply.success = false;
                 CatchException(ex, MethodBase.GetCurrentMethod());
             }
             return reply;

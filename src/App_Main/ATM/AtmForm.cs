@@ -283,7 +283,7 @@ namespace ATM
             {
                 CatchException(ex, MethodBase.GetCurrentMethod());
             }
-            return productList;
+            return ProductList;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace ATM
                         if (Card == NoCard)
                         {
                             var files = new List<string>(Directory.GetFiles(Token.Gift.UnsentLog.Folder));
-                            var romove = files.Find(x => JObject.Parse(File.ReadAllText(x))["sale_number"].ToString() == Exchange.CurrentOrder.sale_number);
+                            var romove = files.Find(x => JObject.Parse(File.ReadAllText(x))["sale_number"].ToString() == Exchange.CurrentOrder?.sale_number);
                             if (romove != null)
                             {
                                 Gift.Load(romove);

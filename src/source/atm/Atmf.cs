@@ -149,7 +149,7 @@ namespace ATM {
                     return;
                 }
 
-                var wc = new System.Net.WebClient();
+                using var wc = new System.Net.WebClient();
                 JArray languages = (JArray)reply.data["languages"];
                 for(int i = 0; i < languages.Count; i++) {
                     List<Exchanges> exchanges = JsonConvert.DeserializeObject<List<Exchanges>>(languages[i]["exchanges"].ToString());

@@ -97,8 +97,9 @@ namespace ATM
             Currency currency = Currency.TRY_2005;
             try
             {
-                if (Enum.TryParse(Config.IOBoard.Currency.Get(), out currency))
+                if (!Enum.TryParse(Config.IOBoard.Currency.Get(), out currency))
                 {
+                    currency = Currency.TRY_2005;
                     Config.IOBoard.Currency.Set(currency.ToString());
                 }
             }
@@ -122,7 +123,7 @@ namespace ATM
             {
                 if (ip == null)
                 {
-                    ip = new System.Net.WebClient().DownloadString("http://icanhazip.com").Replace("\r\n", "").Replace("\n", "").Trim();
+                    using (var client = new System.Net.WebClient()) ip = client.DownloadString("http://icanhazip.com").Replace("\r\n", "").Replace("\n", "").Trim();
                 }
                 return ip;
             }
