@@ -128,7 +128,7 @@ namespace Elnevio
         /// </summary>
         protected void closeDevice()
         {
-            if (dev != null)
+            if (dev != IntPtr.Zero)
             {
                 vbar_channel_close(dev);
                 dev = IntPtr.Zero;
@@ -142,7 +142,7 @@ namespace Elnevio
         /// <param name="cswitch">true:開啟掃瞄 false:關閉掃瞄</param>
         protected void controlScan(bool cswitch)
         {
-            if (dev != null)
+            if (dev != IntPtr.Zero)
             {
                 if (cswitch)
                 {
@@ -175,7 +175,7 @@ namespace Elnevio
         /// <param name="bswitch">true:開啟燈號 false:關閉燈號</param>
         protected void backlight(bool bswitch)
         {
-            if (dev != null)
+            if (dev != IntPtr.Zero)
             {
                 if (bswitch)
                 {
@@ -225,9 +225,9 @@ namespace Elnevio
         public void Close()
         {
             StopReadThread();
+            if (ReadThread != Thread.CurrentThread) ReadThread?.Join(); // 等讀取執行緒離開接收後才關閉
 
-            if (dev != null)
-                vbar_channel_close(dev);
+            closeDevice();
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace Elnevio
 
             if (byteRecValue[0] == 0x55 && byteRecValue[1] == 0xAA)
             {
-                int iMaxLength = byteRecValue[4] + (byteRecValue[5] << 8);
+                int iMaxLength = byteRecValue[3] + (byteRecValue[4] << 8);
                 iMaxLength += 6;//head 5byte, checksum 1byte
 
                 if (iMaxLength > byteRecValue.Length)
@@ -432,12 +432,12 @@ namespace Elnevio
         public bool SendData(byte[] data)
         {
             bool bResult = false;
-            if (dev != null)
+            if (dev != IntPtr.Zero)
             {
                 if (vbar_channel_send(dev, data, data.Length) == data.Length)
                 {
                     bResult = true;
-                    OnSendData(data);
+                    OnSendData?.Invoke(data);
                 }
             }
             return bResult;
@@ -501,7 +501,7 @@ namespace Elnevio
                             break;
                     }
 
-                    OnReadData(gettedData);
+                    OnReadData?.Invoke(gettedData);
 
                     gettedData = null;
                 }
