@@ -120,12 +120,12 @@ namespace ATM
                     Port.WriteLine(line);
                 CutPaper();
                 Thread.Sleep(100);
-                Close();
             }
             catch (Exception ex)
             {
                 AtmForm.NewException?.Invoke(ex, MethodBase.GetCurrentMethod(), format);
             }
+            Close();
         }
 
         public abstract class Format

@@ -78,8 +78,8 @@ namespace Token
                 INI.WriteUnsignedInteger(iniSection, "Level", Value);
                 INI.WriteUnsignedInteger(iniSection, "Max", this.Max);
                 INI.WriteUnsignedInteger(iniSection, "Min", this.Min);
-                this.CheckOK();
                 this.Device = device;
+                this.CheckOK();
             }
             catch (System.Exception ex)
             {
