@@ -268,6 +268,26 @@ public class CustomerTests
     }
 
     [Fact]
+    public void AnExchangeQueuedWhileOneIsDispensedIsFiledToo()
+    {
+        Home();
+        lock (f.Server.Data)
+        {
+            JToken card = f.Server.Data["cards"].First(x => (string)x["card_number"] == "04A1B2C3");
+            card["point"] = (int)card["point"] + 100; // two exchanges of 50
+        }
+        int used = Orders(f.Atm.Exchange.ProductsUsed).Length, waiting = Orders(f.Atm.Exchange.OrderLog).Length;
+        Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.ProductExchange }, WebUI.Page.Scan);
+        Card("04A1B2C3", WebUI.Page.ProductExchange);
+        Send(AtmAction.GetProductRule);
+        JObject rule = (JObject)Wait(AtmAction.GetProductRule)["data"]["exchanges"][0];
+        Send(AtmAction.ProductExchange, new { data = new { exchange = rule } });
+        Send(AtmAction.ProductExchange, new { data = new { exchange = rule } }, WebUI.Page.ProductExchangeResult); // queued behind the first
+        AtmFixture.Wait(() => f.Atm.TokenLevel.Value == 990u && Orders(f.Atm.Exchange.ProductsUsed).Length == used + 2);
+        Assert.Equal(waiting, Orders(f.Atm.Exchange.OrderLog).Length);
+    }
+
+    [Fact]
     public void PromoDepositsUpToTheTargetBecomeOneExchange()
     {
         Token.Promo.Enabled = true;

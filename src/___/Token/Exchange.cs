@@ -357,8 +357,6 @@ namespace Token
                             ProductsUsed.MoveFrom(CurrentOrderPath);
                             break;
                     }
-
-                    Start();
                 }
 
                 if (OrderCard.ContainsKey(CurrentOrderPath))
@@ -366,6 +364,10 @@ namespace Token
                     OrderCard.Remove(CurrentOrderPath);
                 }
                 Sending.Completed?.Invoke(Sending);
+                if (card != MainForm.NoCard)
+                {
+                    Start();
+                }
             }
             catch (Exception e)
             {
