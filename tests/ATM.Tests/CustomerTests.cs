@@ -341,6 +341,33 @@ public class CustomerTests
     }
 
     [Fact]
+    public void APromoReachedWithAMemberCardTopsItUpAndEndsAtHome()
+    {
+        Token.Promo.Enabled = true;
+        try
+        {
+            Home();
+            Hello((int)WebUI.Page.BuyToken); // the walk-in rates, with the promo's 300
+            int before = Tokens("04A1B2C3");
+            Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.Check }, WebUI.Page.Scan);
+            Card("04A1B2C3", WebUI.Page.CheckCard);
+            Send(AtmAction.CheckCanGetPromo, null, WebUI.Page.Promo);
+            AtmFixture.Wait(() => f.Atm.IO.NoteIN.Enabled);
+            for (int i = 1; i <= 3; i++)
+            {
+                f.Board("101", new { value = "100" });
+                while ((int)Wait(AtmAction.PromoAmount)["data"]["amount"] < 100 * i) { }
+            }
+            AtmFixture.Wait(() => Tokens("04A1B2C3") == before + 35);
+            At(WebUI.Page.Home);
+            JObject sent = Wait(AtmAction.TokenSent, 12000);
+            Assert.True((bool)sent["data"]["completed"]);
+            Assert.Equal(new[] { 300, 35 }, new[] { (int)sent["data"]["amount"], (int)sent["data"]["token"] });
+        }
+        finally { Token.Promo.Enabled = false; f.Atm.Promo = new Token.Promo(0); }
+    }
+
+    [Fact]
     public void NotesOutsideTheRatesOrThePromoAreRefused()
     {
         Home();

@@ -270,6 +270,14 @@ namespace Token
                     StatusUI = StatusUI
                 };
 
+                // 發送進行中的促銷狀態通知Client 並且繼續進行促銷效應
+                Promo run = order.Promo;
+                if (run != null && run.Status != Promo.Step.Availed)
+                {
+                    MainForm.Promo = run;
+                    Sending.Completed += run.SendingCompleted;
+                }
+
                 if (card == MainForm.NoCard)
                 {
                     if (Game.LeftChance > 0)
@@ -296,14 +304,6 @@ namespace Token
                             SendToken();
                             break;
                     }
-                }
-
-                // 發送進行中的促銷狀態通知Client 並且繼續進行促銷效應
-                Promo run = order.Promo;
-                if (run != null && run.Status != Promo.Step.Availed)
-                {
-                    MainForm.Promo = run;
-                    Sending.Completed += run.SendingCompleted;
                 }
             }
             catch (Exception e)
