@@ -328,6 +328,7 @@ public class CustomerTests
             mark = from = f.Page.Received.Count;
             f.OnUi(() => Assert.Equal(100u, Token.Promo.Load().CashAccumulation)); // Promo.txt, as at start
             At(WebUI.Page.Promo);
+            for (int i = 0; i < 2; i++) Assert.Equal(100, (int)Wait(AtmAction.PromoAmount)["data"]["amount"]); // kept up while on the page
             Send(AtmAction.UpdateCurrency);
             Assert.Contains("100", (string)Wait(AtmAction.ShowDialog)["data"]["text"]);
             Send(AtmAction.DialogOnClick, new { data = new { click = (int)WebUI.DialogButton.OK } });

@@ -90,7 +90,7 @@ namespace ATM
                                         Send(send.action, send.data);
                                         int what_is_status;
                                         what_is_status = _promo.CalculateWebStatus();
-                                        while (what_is_status != 0 && !(CurrentPage == Page.Promo || CurrentPage == Page.BuyToken))
+                                        while (what_is_status != 0 && (CurrentPage == Page.Promo || CurrentPage == Page.BuyToken))
                                         {
                                             what_is_status = _promo.CalculateWebStatus();
                                             Send("592", new { amount = MainForm.Promo.CashAccumulation });
