@@ -174,6 +174,7 @@ namespace ATM {
 				} else {
 					status = "WebSocketServer Setup Failed.";
 				}
+				Log.Write(status);
 				if (wsServer.Start()) {
 					status = "WebSocketServer Start.";
 				} else {
@@ -203,6 +204,8 @@ namespace ATM {
 			try {
 				myServer.Stop();
 				myServer = null;
+				wsServer.Stop();
+				Idle = IdleStatus.Stop;
                 if (Chrome != null && !Chrome.HasExited) {
                     Chrome.Kill();
                 }

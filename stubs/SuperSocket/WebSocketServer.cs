@@ -54,6 +54,11 @@ namespace SuperSocket.WebSocket
             }
         }
 
+        public void Stop()
+        {
+            server?.Stop();
+        }
+
         private class Behavior : WebSocketBehavior
         {
             internal WebSocketServer Owner;

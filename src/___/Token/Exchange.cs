@@ -171,7 +171,7 @@ namespace Token
             }
             catch (Exception e)
             {
-                CatchException?.Invoke(e, System.Reflection.MethodBase.GetCurrentMethod());
+                MainForm?.CatchException(e, System.Reflection.MethodBase.GetCurrentMethod());
             }
         }
         /// <summary>
@@ -195,6 +195,7 @@ namespace Token
                 }
 
                 string orderPath = NewOrderFile(payment, card, promo);
+                if (string.IsNullOrEmpty(orderPath)) { return this; }
                 OrderQueue.Enqueue(orderPath);
                 OrderCard.Add(orderPath, card);
                 if (card == MainForm.NoCard)
@@ -230,6 +231,7 @@ namespace Token
             try
             {
                 string orderPath = NewExchangeFile(rule, card);
+                if (string.IsNullOrEmpty(orderPath)) { return this; }
                 OrderQueue.Enqueue(orderPath);
                 OrderCard.Add(orderPath, card);
                 if ((Sending.Status == Sending.Step.Done) && OrderQueue.Count == 1)
@@ -576,6 +578,7 @@ namespace Token
             catch (Exception e)
             {
                 CatchException?.Invoke(e, System.Reflection.MethodBase.GetCurrentMethod());
+                return filePath;
             }
 
             string orderString = json.ToString();
