@@ -301,6 +301,26 @@ public class CustomerTests
     }
 
     [Fact]
+    public void AnExchangeQueuedWhileOneIsDispensedIsFiledToo()
+    {
+        Home();
+        lock (f.Server.Data)
+        {
+            JToken card = f.Server.Data["cards"].First(x => (string)x["card_number"] == "04A1B2C3");
+            card["point"] = (int)card["point"] + 100; // two exchanges of 50
+        }
+        int used = Orders(f.Atm.Exchange.ProductsUsed).Length, waiting = Orders(f.Atm.Exchange.OrderLog).Length;
+        Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.ProductExchange }, WebUI.Page.Scan);
+        Card("04A1B2C3", WebUI.Page.ProductExchange);
+        Send(AtmAction.GetProductRule);
+        JObject rule = (JObject)Wait(AtmAction.GetProductRule)["data"]["exchanges"][0];
+        Send(AtmAction.ProductExchange, new { data = new { exchange = rule } });
+        Send(AtmAction.ProductExchange, new { data = new { exchange = rule } }, WebUI.Page.ProductExchangeResult); // queued behind the first
+        AtmFixture.Wait(() => f.Atm.TokenLevel.Value == 990u && Orders(f.Atm.Exchange.ProductsUsed).Length == used + 2);
+        Assert.Equal(waiting, Orders(f.Atm.Exchange.OrderLog).Length);
+    }
+
+    [Fact]
     public void PromoDepositsUpToTheTargetBecomeOneExchange()
     {
         Token.Promo.Enabled = true;
@@ -341,6 +361,7 @@ public class CustomerTests
             mark = from = f.Page.Received.Count;
             f.OnUi(() => Assert.Equal(100u, Token.Promo.Load().CashAccumulation)); // Promo.txt, as at start
             At(WebUI.Page.Promo);
+            for (int i = 0; i < 2; i++) Assert.Equal(100, (int)Wait(AtmAction.PromoAmount)["data"]["amount"]); // kept up while on the page
             Config.IOBoard.Currency.Set("NT"); // no such currency: the default is used and written back
             Send(AtmAction.UpdateCurrency);
             Assert.Contains("100", (string)Wait(AtmAction.ShowDialog)["data"]["text"]);
@@ -351,6 +372,33 @@ public class CustomerTests
             Assert.Equal(new[] { 100, 10 }, new[] { (int)sent["data"]["amount"], (int)sent["data"]["token"] });
             mark = from; // the redirect may come before the last 511
             At(WebUI.Page.Home);
+        }
+        finally { Token.Promo.Enabled = false; f.Atm.Promo = new Token.Promo(0); }
+    }
+
+    [Fact]
+    public void APromoReachedWithAMemberCardTopsItUpAndEndsAtHome()
+    {
+        Token.Promo.Enabled = true;
+        try
+        {
+            Home();
+            Hello((int)WebUI.Page.BuyToken); // the walk-in rates, with the promo's 300
+            int before = Tokens("04A1B2C3");
+            Send(AtmAction.HomeClick, new { function = (int)WebUI.Button.Check }, WebUI.Page.Scan);
+            Card("04A1B2C3", WebUI.Page.CheckCard);
+            Send(AtmAction.CheckCanGetPromo, null, WebUI.Page.Promo);
+            AtmFixture.Wait(() => f.Atm.IO.NoteIN.Enabled);
+            for (int i = 1; i <= 3; i++)
+            {
+                f.Board("101", new { value = "100" });
+                while ((int)Wait(AtmAction.PromoAmount)["data"]["amount"] < 100 * i) { }
+            }
+            AtmFixture.Wait(() => Tokens("04A1B2C3") == before + 35);
+            At(WebUI.Page.Home);
+            JObject sent = Wait(AtmAction.TokenSent, 12000);
+            Assert.True((bool)sent["data"]["completed"]);
+            Assert.Equal(new[] { 300, 35 }, new[] { (int)sent["data"]["amount"], (int)sent["data"]["token"] });
         }
         finally { Token.Promo.Enabled = false; f.Atm.Promo = new Token.Promo(0); }
     }

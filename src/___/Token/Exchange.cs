@@ -171,7 +171,7 @@ namespace Token
             }
             catch (Exception e)
             {
-                CatchException?.Invoke(e, System.Reflection.MethodBase.GetCurrentMethod());
+                MainForm?.CatchException(e, System.Reflection.MethodBase.GetCurrentMethod());
             }
         }
         /// <summary>
@@ -195,6 +195,7 @@ namespace Token
                 }
 
                 string orderPath = NewOrderFile(payment, card, promo);
+                if (string.IsNullOrEmpty(orderPath)) { return this; }
                 OrderQueue.Enqueue(orderPath);
                 OrderCard.Add(orderPath, card);
                 if (card == MainForm.NoCard)
@@ -230,6 +231,7 @@ namespace Token
             try
             {
                 string orderPath = NewExchangeFile(rule, card);
+                if (string.IsNullOrEmpty(orderPath)) { return this; }
                 OrderQueue.Enqueue(orderPath);
                 OrderCard.Add(orderPath, card);
                 if ((Sending.Status == Sending.Step.Done) && OrderQueue.Count == 1)
@@ -270,6 +272,14 @@ namespace Token
                     StatusUI = StatusUI
                 };
 
+                // 發送進行中的促銷狀態通知Client 並且繼續進行促銷效應
+                Promo run = order.Promo;
+                if (run != null && run.Status != Promo.Step.Availed)
+                {
+                    MainForm.Promo = run;
+                    Sending.Completed += run.SendingCompleted;
+                }
+
                 if (card == MainForm.NoCard)
                 {
                     if (Game.LeftChance > 0)
@@ -296,14 +306,6 @@ namespace Token
                             SendToken();
                             break;
                     }
-                }
-
-                // 發送進行中的促銷狀態通知Client 並且繼續進行促銷效應
-                Promo run = order.Promo;
-                if (run != null && run.Status != Promo.Step.Availed)
-                {
-                    MainForm.Promo = run;
-                    Sending.Completed += run.SendingCompleted;
                 }
             }
             catch (Exception e)
@@ -357,8 +359,6 @@ namespace Token
                             ProductsUsed.MoveFrom(CurrentOrderPath);
                             break;
                     }
-
-                    Start();
                 }
 
                 if (OrderCard.ContainsKey(CurrentOrderPath))
@@ -366,6 +366,10 @@ namespace Token
                     OrderCard.Remove(CurrentOrderPath);
                 }
                 Sending.Completed?.Invoke(Sending);
+                if (card != MainForm.NoCard)
+                {
+                    Start();
+                }
             }
             catch (Exception e)
             {
@@ -574,6 +578,7 @@ namespace Token
             catch (Exception e)
             {
                 CatchException?.Invoke(e, System.Reflection.MethodBase.GetCurrentMethod());
+                return filePath;
             }
 
             string orderString = json.ToString();
