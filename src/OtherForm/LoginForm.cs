@@ -161,7 +161,12 @@ namespace ATM.OtherForm
                 data.data.card_number = Card.Number;
                 data.data.card_serno = Card.SerialNumber;
                 data.data.last_code = Card.LastCode;
-                MainForm.QueryServer(data);
+                Reply result = MainForm.QueryServer(data);
+                if (result.success)
+                    UserLogged = MainForm.QueryStaffList().Find(staff => staff.Account == result.data["account"].ToString())
+                        ?? new Staff() { MainForm = MainForm, ID = result.data["id"].ToString(), Account = result.data["account"].ToString(), Name = result.data["name"].ToString() };
+                else
+                    ShowError(result.message);
             }
             catch (Exception ex)
             {

@@ -45,6 +45,7 @@ namespace ATM.OtherForm
                 {
                     AtmDialog.Show(MultiLanguage.GetMessageDefault(25, MessageType.M), MessageBoxButtons.OK);
                     Close();
+                    return;
                 }
                 Using = true;
                 TableViewSetting();

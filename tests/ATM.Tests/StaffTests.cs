@@ -126,6 +126,8 @@ public class StaffTests
         {
             Key(true);
             var login = Shown<LoginForm>();
+            f.OnUi(() => login.Login(new MemberCard { Number = "04C0FFEE" })); // the cashier's staff card
+            Assert.Equal("staff", login.UserLogged?.Account);
             Type(login, "admin", "txtUser");
             Type(login, "1234", "txtPassword");
             Click(login, "Login");
@@ -376,6 +378,11 @@ public class StaffTests
         Click(makeup, "Send Tokens");
         Assert.Equal("This order has games to play. Play them now?", Answer("Yes"));
         AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Game, 10000);
+        Assert.Same(home, Enter()); // the staff come back during the game: the makeup form is still open, hidden
+        // its button (Mono leaves the hidden dialog's owner disabled, Windows does not)
+        f.Atm.BeginInvoke((Action)(() => typeof(SettingHome).GetMethod("btnTokenJam_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(home, new object[] { home.btnTokenJam, EventArgs.Empty })));
+        Assert.Equal("Token makeup is already open.", Answer());
+        f.OnUi(() => home.Hide());
         uint level = f.Atm.TokenLevel.Value;
         foreach (string action in new[] { AtmAction.GetGiftList, AtmAction.GetGift, AtmAction.ShowGift })
         {
@@ -393,6 +400,11 @@ public class StaffTests
         Back(makeup);
         AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Home);
         Back(home);
+        Buy("1000", "1000"); // a customer's game after it leaves the staff screens hidden
+        AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.Game, 15000);
+        f.Page.Send($"{{\"action\":\"{AtmAction.GameOver}\"}}");
+        AtmFixture.Wait(() => f.Atm.Web.CurrentPage == WebUI.Page.BuyToken, 15000);
+        Assert.False(home.Visible);
     }
 
     [Fact]
@@ -405,12 +417,15 @@ public class StaffTests
         f.OnUi(() => Assert.Equal(orders.Select(o => (string)JObject.Parse(File.ReadAllText(o))["sale_number"]).OrderBy(x => x),
             All(form).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value).OrderBy(x => x)));
         Back(form);
+        f.Server.Draws.Add(new JObject { ["serial_number"] = "G-LOG-1", ["card_serno"] = "0000000000000001", ["gift_number"] = 1, ["gift_title"] = "Gift", ["confirm_at"] = DateTime.Now.ToString(Global.TimeFormat) });
         int queries = f.Server.ReceivedOf("536").Count;
         f.OnUi(() => home.btnGiftLog.Visible = true); // shown when built with Game.ForExchange or ForExtraToken
         Click(home, "Raffle History");
         form = Shown<GiftLogForm>();
         Assert.Equal(queries + 1, f.Server.ReceivedOf("536").Count);
         f.OnUi(() => Assert.Equal(f.Server.Draws.Count(d => d["confirm_at"] != null), All(form).OfType<DataGridView>().Single().Rows.Count));
+        f.OnUi(() => Assert.Contains(All(form).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>(),
+            r => (string)r.Cells["ColumnSerialNumber"].Value == "G-LOG-1" && (string)r.Cells["ColumnCardSerno"].Value == "1"));
         Back(form);
         f.OnUi(() => home.btnGiftLog.Visible = false);
         Click(home, "End of Day"); // its summary is written to the account day's EOD print file

@@ -40,7 +40,7 @@ namespace ATM.OtherForm
                             {
                                 cs = cs.TrimStart('0');
                             }
-                            LogDataView.Rows.Add(w?["serial_number"].ToString(), cs, w?["gift_number"].ToString(), w?["gift_title"].ToString(), (w?["confirm_at"] ?? w?["created_at"]).ToString());
+                            LogDataView.Rows.Add(cs, w?["serial_number"].ToString(), w?["gift_number"].ToString(), w?["gift_title"].ToString(), (w?["confirm_at"] ?? w?["created_at"]).ToString());
                         }
                         catch
                         {
