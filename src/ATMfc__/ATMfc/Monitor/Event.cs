@@ -161,18 +161,26 @@ namespace ATM.Monitor
         {
             try
             {
-                LogQueue.Enqueue(data);
-                QueueTask = Global.RunOne(QueueTask, Dequeue);
+                lock (LogQueue)
+                {
+                    LogQueue.Enqueue(data);
+                    QueueTask = Global.RunOne(QueueTask, Dequeue);
+                }
             }
             catch (Exception ex) { MainForm?.CatchException(ex, MethodBase.GetCurrentMethod(), data); }
         }
         private static void Dequeue()
         {
-            while (LogQueue.Count > 0)
+            while (true)
             {
                 try
                 {
-                    Event data = LogQueue.Dequeue();
+                    Event data;
+                    lock (LogQueue)
+                    {
+                        if (LogQueue.Count == 0) { QueueTask = null; return; }
+                        data = LogQueue.Dequeue();
+                    }
                     string json = data.ToString(true);
                     Temp.Write(json, data.title);
                 }
@@ -248,6 +256,7 @@ namespace ATM.Monitor
                 catch
                 {
                     MoveToError(file);
+                    return reply;
                 }
                 reply = new Miteren.EventReport(LostReport).Query(5000);
                 if (!reply.Empty)
@@ -265,7 +274,7 @@ namespace ATM.Monitor
         {
             try
             {
-                if (Error == null) Error = new Token.Log(MainForm, "EventLog", true);
+                if (Error == null) Error = new Token.Log(MainForm, "EventError", true);
                 Error.MoveFrom(file);
             }
             catch (Exception ex) { MainForm?.CatchException(ex, MethodBase.GetCurrentMethod(), file); }
