@@ -129,7 +129,7 @@ namespace ATM.Monitor
                 if (StatusDataView.Visible) StatusDataView.ClearSelection();
                 TableBusy = false;
             }
-            catch (Exception ex) { CatchException(ex, MethodBase.GetCurrentMethod(), monitor); }
+            catch (Exception ex) { TableBusy = false; CatchException(ex, MethodBase.GetCurrentMethod(), monitor); }
         }
     }
 }
