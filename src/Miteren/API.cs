@@ -50,8 +50,9 @@ namespace Miteren
 				}).Start();
 				return task;
 			}
-			catch
+			catch (Exception ex)
 			{
+				CatchException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), timeout);
 			}
 			return null;
 		}

@@ -198,8 +198,11 @@ namespace ATM.OtherForm
                     }));
                 }
 
-                foreach (Control control in Controls)
-                    control.Enabled = true;
+                InvokeIfRequired(new Action(() =>
+                {
+                    foreach (Control control in Controls)
+                        control.Enabled = true;
+                }));
             });
 
             task.Start();

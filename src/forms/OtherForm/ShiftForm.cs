@@ -56,6 +56,10 @@ namespace ATM.OtherForm
                 {
                     btnNextShift.Hide();    
                 }
+                else if (MainForm.MultipleShifts)
+                {
+                    btnNextShift.Show();
+                }
                 btnEOD.Enabled = (MainForm.GetNextAccountDay() <= DateTime.Today.AddDays(1));
             }
             catch (Exception ex)
