@@ -423,7 +423,7 @@ public class StaffTests
         Click(home, "Raffle History");
         form = Shown<GiftLogForm>();
         Assert.Equal(queries + 1, f.Server.ReceivedOf("536").Count);
-        f.OnUi(() => Assert.Equal(f.Server.Draws.Count(d => d["confirm_at"] != null), All(form).OfType<DataGridView>().Single().Rows.Count));
+        f.OnUi(() => Assert.Equal(Math.Min(10, f.Server.Draws.Count(d => d["confirm_at"] != null)), All(form).OfType<DataGridView>().Single().Rows.Count)); // the newest 10
         f.OnUi(() => Assert.Contains(All(form).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>(),
             r => (string)r.Cells["ColumnSerialNumber"].Value == "G-LOG-1" && (string)r.Cells["ColumnCardSerno"].Value == "1"));
         Back(form);
