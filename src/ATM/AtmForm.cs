@@ -1,390 +1,474 @@
-using Newtonsoft.Json.Linq;
+using ATM.Monitor;
 using io.api;
+using IpSocket;
+using Log;
+using Miteren;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Token;
 using System;
 using System.Collections.Generic;
-using System.Data;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Management;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Timers;
 using System.Windows.Forms;
+using static io.api.Cashbox;
+using static io.api.MCU;
 
 namespace ATM
 {
     public partial class AtmForm : Form
     {
-        public string SavePrintFile(clsIni ini)
+        /// <summary>
+        /// 設計工具所需的變數。
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        public AtmForm()
+        {
+            InitializeComponent();
+            try
+            {
+                Initializing = true;
+                NewException += CatchException;
+                TaskBar.SetVisible(false);
+                WinAPI.CreateStartupShortcut();
+
+                Config.Load();
+                string path = Environment.CurrentDirectory + "\\Log\\AtmForm";
+                Log = new Logger(path, Config.IOBoard.LogDays.Value);
+                Directory.CreateDirectory(Environment.CurrentDirectory + "\\Token");
+                Directory.CreateDirectory(LanguageFolder);
+                RegistryInfo = RegistryInfo.CreateSubKey("Software", true);
+                RegistryInfo = RegistryInfo.CreateSubKey("Miteren", true);
+                if (UUID.Length == 0 || MachineSN.Length == 0)
+                {
+                    OtherForm.AtmDialog.Show("ATM NOT REGISTERED.", MessageBoxButtons.OK);
+                    Load += (s, e) => { Close(); };
+                    return;
+                }
+
+                Version.Cabinet = RegistryInfo.GetValue("cabinet")?.ToString() ?? Version.Cabinet;
+                Version.TokenType = RegistryInfo.GetValue("token_type")?.ToString() ?? Version.TokenType;
+                Cabinet = RegistryInfo.GetValue("cabinet_id") is object x ? Global.ToEnum<PartType>(x.ToString()): Cabinet;
+                TokenTypeID = RegistryInfo.GetValue("token_type_id") is object y ? y.ToString().ToInt32(TokenTypeID) : TokenTypeID;  
+
+                LanguageInitialize();                
+                DeviceInitialize();
+                SocketInitialize();
+                CashierInitialize();
+                OrderInitialize();
+                TokenInitialize();
+                GameInitialize();
+                CardInitialize();
+
+                PauseForm = new PausedForm(this);
+                SettingForm = new OtherForm.SettingHome(this);
+                ExtraGiftForm = new OtherForm.ExtraGiftForm(this);
+                FormList = new List<Form>();
+                FormList.Add(PauseForm);
+                FormList.Add(SettingForm);
+                FormList.Add(ExtraGiftForm);
+
+                Miteren.CheckParts.Load(RegistryInfo);
+                new Event(Event.Type.ATM_START);
+                StartTimer = new System.Windows.Forms.Timer();
+                StartTimer.Tick += Start;
+                StartTimer.Interval = 100;
+                StartTimer.Start();
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod());
+            }
+        }
+
+        public static ExceptionCallback NewException;
+        public uint NoteAmount;
+        public RegistryKey RegistryInfo { get; set; } = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+
+        public bool DebugMode
+        {
+            get { return Config.Debug.Enabled.Value; }
+            set { Config.Debug.Enabled.Set(value); }
+        }
+        public string UUID
+        {
+            get { return DebugMode && Config.Debug.UUID.Value.Length > 0 ? Config.Debug.UUID.Value : RegistryInfo.GetValue("uuid", "").ToString(); }
+            set { RegistryInfo.SetValue("uuid", value); }
+        }
+        public string MachineSN
+        {
+            get { return DebugMode && Config.Debug.MachineSN.Value.Length > 0 ? Config.Debug.MachineSN.Value : RegistryInfo.GetValue("machine_sn", "").ToString(); }
+            set { RegistryInfo.SetValue("machine_sn", value); }
+        }
+        public string Store
+        {
+            get { return DebugMode && Config.Debug.Store.Value.Length > 0 ? Config.Debug.Store.Value : RegistryInfo.GetValue("store", "").ToString(); }
+            set { RegistryInfo.SetValue("store", value); }
+        }
+        private string BranchID
+        {
+            get { return DebugMode && Config.Debug.BranchID.Value.Length > 0 ? Config.Debug.BranchID.Value : RegistryInfo.GetValue("branch_id", "0").ToString(); }
+            set { RegistryInfo.SetValue("branch_id", value); }
+        }
+        private string CashierID
+        {
+            get { return DebugMode && Config.Debug.CashierID.Value.Length > 0 ? Config.Debug.CashierID.Value : RegistryInfo.GetValue("cashier_id", "0").ToString(); }
+            set { RegistryInfo.SetValue("cashier_id", value); }
+        }
+
+
+        private PartType Cabinet { get; set; }
+        private int TokenTypeID { get; set; }
+        protected System.Windows.Forms.Timer StartTimer { get; set; }        
+        internal WebUI Web { get; set; }
+        public Logger Log { get; set; }
+        public List<Form> FormList { get; protected set; }
+        protected OtherForm.LoginForm LoginForm { get; set; }
+        protected CheckForm CheckForm { get; set; }
+        public PausedForm PauseForm { get; set; }
+        public OtherForm.SettingHome SettingForm { get; set; }
+        public OtherForm.ExtraGiftForm ExtraGiftForm { get; set; }
+        public bool isClosing { get; protected set; }
+        public Token.Promo Promo { get; set; } = new Token.Promo(0);
+        public bool Initializing { get; set; } = true;
+
+        public MemberCard NoCard { get; } = new MemberCard("", "");  
+        public int[] Denominations = { 1, 5, 10, 20, 50, 100, 200, 500, 1000 };
+        public ioBoard IO { get; set; } = new ioBoard();
+        private readonly object DeviceLock = new object();
+        private Dictionary<io.api.Device, bool> TurnOn = new Dictionary<io.api.Device, bool>();
+        public Dictionary<ErrorCode, string> MessageOf { get; set; } = new Dictionary<ErrorCode, string>();
+        public DateTime LastCashTime { get; set; } = DateTime.MinValue;
+
+        public string GiftListTxt = Environment.CurrentDirectory + "\\Token\\GiftList.txt";
+        public List<Raffles> RaffleList { get; set; } = new List<Raffles>();
+        public Sending Emptying { get; set; } = new Sending(0);
+        public Sending CurrentSending { get; set; } = new Sending(0);
+        public List<Language> LanguageList { get; protected set; } = new List<Language>();
+        public Reply Login { get; set; } = new Reply();
+        private readonly object SendLock = new object();
+
+        internal void CatchException(Exception ex, MethodBase method, params object[] args)
         {
             try
             {
-                string PrintFile = AccountDay.ToString("yyyyMMdd");
-                string folder = $"{Shift.PrintFolder}\\{AccountDay.Year}\\";
-                if (!Directory.Exists(folder))
+                #region Exception Detail
+                string message = "\r\nEeception:\r\n";
+                message += ex.Message + "\r\n";
+                message += "\r\nMethod Name:" + method.Name;
+                message += "\r\nParameters:";
+                for (int i = 0; i < args.Length; i++)
                 {
-                    Directory.CreateDirectory(folder);
+                    if (method.GetParameters()[i] != null && args[i] != null)
+                        message += "\r\n" + method.GetParameters()[i].Name + "=" + args[i].ToString();
+                    else
+                        message += "\r\n null";
                 }
-
-
-                bool UseCardReader = Config.CardReader.Enabled.Get();
-                bool UseGame = Config.Game.ForExchange.Get() || Config.Game.ForExtraToken.Get();
-
-                Token.Setting.SumOf SumOf = new Token.Setting.SumOf();
-                if (ini == ShiftIni)
-                {
-                    PrintFile = $"{AccountDay:yyyyMMdd}_Shift_{Shift.ID}.txt";
-                    PrintTxt = folder + PrintFile;
-                    File.WriteAllText(PrintTxt, "");
-                    string[] title = { MultiLanguage.GetMessageDefault(122, MessageType.U).PadLeft(24), " " };
-                    File.AppendAllLines(PrintTxt, title);
-                    SumOf = Staff.Setting.GetSum().Shift;
-                }
-                else if (ini == EODini)
-                {
-                    PrintFile = $"{AccountDay:yyyyMMdd}_EOD.txt";
-                    PrintTxt = folder + PrintFile;
-                    File.WriteAllText(PrintTxt, "");
-                    string[] title = { MultiLanguage.GetMessageDefault(123, MessageType.U).PadLeft(24), " " };
-                    File.AppendAllLines(PrintTxt, title);
-                    SumOf = Staff.Setting.GetSum().EOD;
-                }
-
-                // get information of balance
-                Dictionary<string, string> infoDict = new Dictionary<string, string>();
-                infoDict.Add(MultiLanguage.GetMessageDefault(124, MessageType.U), Store);
-                infoDict.Add(MultiLanguage.GetMessageDefault(125, MessageType.U), MachineSN);
-                infoDict.Add(MultiLanguage.GetMessageDefault(126, MessageType.U), AccountDay.ToString(Global.DateDisplayFormat));
-                infoDict.Add(MultiLanguage.GetMessageDefault(127, MessageType.U), Global.DayOfWeekIn(MultiLanguage.cultureName, AccountDay));
-                if (ini == ShiftIni)
-                {
-                    infoDict.Add(MultiLanguage.GetMessageDefault(128, MessageType.U), Shift.Title);
-                }
-                infoDict.Add(MultiLanguage.GetMessageDefault(130, MessageType.U), DateTime.Now.ToString(Global.TimeDisplayFormat));
-                if (Config.Staff.AutoLogin == false)
-                {
-                    infoDict.Add(MultiLanguage.GetMessageDefault(129, MessageType.U), Staff.Name);
-                }
-                infoDict.Add(" ", " ");
-                infoDict.Add(MultiLanguage.GetMessageDefault(131, MessageType.U), $"{ini.ReadInteger("BILLS", "TOTAL", 0):N0}");
-                infoDict.Add(MultiLanguage.GetMessageDefault(132, MessageType.U), $"{ini.ReadInteger("COINS", "TOTAL", 0):N0}");
-                infoDict.Add(MultiLanguage.GetMessageDefault(133, MessageType.U), $"{ini.ReadInteger("GENERAL", "TOTAL_AMOUNT", 0):N0}");
-                infoDict.Add("  ", "  ");
-                infoDict.Add(MultiLanguage.GetMessageDefault(134, MessageType.U), $"{SumOf.Increase:N0}");
-                infoDict.Add(MultiLanguage.GetMessageDefault(136, MessageType.U), $"{ini.ReadInteger("TOKENS", TokenFor.EXCHANGE.ToString(), 0) + ini.ReadInteger("TOKENS", TokenFor.MAKEUP.ToString(), 0):N0}");
-
-                infoDict.Add(MultiLanguage.GetMessageDefault(135, MessageType.U), $"{SumOf.Empty:N0}");
-
-                if (ini == EODini)
-                {
-                    infoDict.Add(MultiLanguage.GetMessageDefault(159, MessageType.U), $"{SumOf.EH_Difference:N0}");
-                }
-
-                if (UseCardReader)
-                {
-                    infoDict.Add(MultiLanguage.GetMessageDefault(137, MessageType.U), $"{ini.ReadInteger("TOKENS", "TOPUP", 0):N0}");
-                    infoDict.Add(MultiLanguage.GetMessageDefault(138, MessageType.U), $"{ini.ReadInteger("TOKENS", TokenFor.PICK_UP.ToString(), 0):N0}");
-                }
-                if (UseGame)
-                {
-                    infoDict.Add(MultiLanguage.GetMessageDefault(139, MessageType.U), $"{ini.ReadInteger("TOKENS", TokenFor.GAME.ToString(), 0):N0}");
-                }
-                if (Config.Staff.EmptyBoxesAtEOD == false)
-                {
-                    infoDict.Add(MultiLanguage.GetMessageDefault(140, MessageType.U), $"{TokenLevel.Value:N0}");
-                }
-                infoDict.Add("   ", "  ");
-                infoDict.Add(MultiLanguage.GetMessageDefault(163, MessageType.U), $"{TokenODO % 1000000:N0}");
-
-
-                List<string> key = infoDict.Keys.ToList();
-                List<string> ds = new List<string>();
-                List<string> val = infoDict.Values.ToList();
-                List<string> lines = Align(key, ds, val);
-                List<string> balancesData = new List<string>(lines);
-
-                // get upload jsons
-                List<string> jsons = new List<string>();
-                folder = Upload.TEMP.GetFolderOfToday();
-                jsons.AddRange(Directory.GetFiles(folder));
-                folder = Upload.Order.GetFolderOfToday();
-                jsons.AddRange(Directory.GetFiles(folder));
-
-
-                string[] jsonFiles = jsons.ToArray();
-
-                SortedDictionary<uint, int> notCard = new SortedDictionary<uint, int>();
-                SortedDictionary<uint, int> hasCard = new SortedDictionary<uint, int>();
-                foreach (Token.Exchange.RateOf rate in Exchange.Rate.Values)
-                {
-                    notCard.Add(rate.Token, 0);
-                    hasCard.Add(rate.Token, 0);
-                }
-
-                foreach (string file in jsonFiles)
-                {
-                    try
-                    {
-                        dynamic json = JObject.Parse(File.ReadAllText(file));
-                        if (ini == ShiftIni)
-                        {
-                            string SHIFT_ID = json.shift_id;
-                            if (Shift.ID != SHIFT_ID)
-                            {
-                                continue;
-                            }
-                        }
-
-                        string CardNumber = "";
-                        CardNumber += json.card_number ?? "";
-                        CardNumber += json.card_serno ?? "";
-
-                        uint token = json.token;
-                        if (CardNumber.Length > 0)
-                        {
-                            if (hasCard.ContainsKey(token))
-                            {
-                                ++hasCard[token];
-                            }
-                            else
-                            {
-                                hasCard.Add(token, 1);
-                            }
-                        }
-                        else
-                        {
-                            if (notCard.ContainsKey(token))
-                            {
-                                ++notCard[token];
-                            }
-                            else
-                            {
-                                notCard.Add(token, 1);
-                            }
-                        }
-
-
-                    }
-                    catch (Exception catchValue) { }
-                }
-
-
-                key = hasCard.Keys.Select(x => MultiLanguage.GetMessageDefault(143, MessageType.U, x.ToString("N0"))).ToList();
-                ds = hasCard.Values.Select(x => x.ToString("N0")).ToList();
-                val = hasCard.Keys.Select(x => (hasCard[x] * x).ToString("N0")).ToList();
-                key.Insert(0, MultiLanguage.GetMessageDefault(144, MessageType.U));
-                ds.Insert(0, MultiLanguage.GetMessageDefault(145, MessageType.U));
-                val.Insert(0, MultiLanguage.GetMessageDefault(146, MessageType.U));
-                lines = Align(key, ds, val);
-                List<string> cardHasOrders = new List<string>();
-                cardHasOrders.Add(" ");
-                cardHasOrders.Add($"[{MultiLanguage.GetMessageDefault(141, MessageType.U)}]");
-                cardHasOrders.AddRange(lines);
-                if (cardHasOrders.Count < 4)
-                {
-                    string s = " " + MultiLanguage.GetMessageDefault(150, MessageType.U);
-                    cardHasOrders.Add(s);
-                }
-
-                key = notCard.Keys.Select(x => MultiLanguage.GetMessageDefault(143, MessageType.U, x.ToString("N0"))).ToList();
-                ds = notCard.Values.Select(x => x.ToString("N0")).ToList();
-                val = notCard.Keys.Select(x => (notCard[x] * x).ToString("N0")).ToList();
-                key.Insert(0, MultiLanguage.GetMessageDefault(144, MessageType.U));
-                ds.Insert(0, MultiLanguage.GetMessageDefault(145, MessageType.U));
-                val.Insert(0, MultiLanguage.GetMessageDefault(146, MessageType.U));
-                lines = Align(key, ds, val);
-                List<string> cardNotHasOrders = new List<string>();
-                cardNotHasOrders.Add(" ");
-                cardNotHasOrders.Add($"[{MultiLanguage.GetMessageDefault(142, MessageType.U)}]");
-                cardNotHasOrders.AddRange(lines);
-                if (cardNotHasOrders.Count < 4)
-                {
-                    string s = " " + MultiLanguage.GetMessageDefault(150, MessageType.U);
-                    cardNotHasOrders.Add(s);
-                }
-
-                // gift orders
-                folder = Token.Gift.Log.GetFolderOfToday();
-                jsonFiles = Directory.GetFiles(folder);
-                SortedDictionary<int, GiftInfo> giftSold = new SortedDictionary<int, GiftInfo>();
-                SortedDictionary<int, GiftInfo> giftEmpty = new SortedDictionary<int, GiftInfo>();
-
-                foreach (string file in jsonFiles)
-                {
-                    try
-                    {
-                        dynamic json = JObject.Parse(File.ReadAllText(file));
-
-                        if (ini == ShiftIni)
-                        {
-                            string SHIFT_ID = json.shift_id;
-
-                            if (Shift.ID != SHIFT_ID)
-                            {
-                                continue;
-                            }
-                        }
-
-                        string CardNumber = "";
-                        CardNumber += json.card_number ?? "";
-                        CardNumber += json.card_serno ?? "";
-
-                        int GiftID = json.gift_id;
-                        int GiftNumber = json.gift_number;
-                        string GiftTitle = json.gift_title;
-                        int GiftToken = json.token;
-
-
-                        if (CardNumber.Length > 0)
-                        {
-                            if (giftEmpty.ContainsKey(GiftID))
-                            {
-                                ++giftEmpty[GiftID].Count;
-                            }
-                            else
-                            {
-                                giftEmpty.Add(GiftID, new GiftInfo(GiftNumber, GiftTitle, GiftToken));
-                            }
-                        }
-                        else
-                        {
-                            if (giftSold.ContainsKey(GiftID))
-                            {
-                                ++giftSold[GiftID].Count;
-                            }
-                            else
-                            {
-                                giftSold.Add(GiftID, new GiftInfo(GiftNumber, GiftTitle, GiftToken));
-                            }
-                        }
-
-                    }
-                    catch (Exception catchValue) { }
-                }
-
-                key = giftEmpty.Values.Select(x => x.NumberTitle).ToList();
-                ds = giftEmpty.Values.Select(x => x.Count.ToString("N0")).ToList();
-                val = giftEmpty.Values.Select(x => x.SubTotal.ToString("N0")).ToList();
-                key.Insert(0, MultiLanguage.GetMessageDefault(147, MessageType.U));
-                ds.Insert(0, MultiLanguage.GetMessageDefault(145, MessageType.U));
-                val.Insert(0, MultiLanguage.GetMessageDefault(146, MessageType.U));
-                lines = Align(key, ds, val);
-                List<string> giftEmptyData = new List<string>();
-                giftEmptyData.Add(" ");
-                giftEmptyData.Add($"[{MultiLanguage.GetMessageDefault(148, MessageType.U)}]");
-                giftEmptyData.AddRange(lines);
-                if (giftEmptyData.Count < 4)
-                {
-                    string s = " " + MultiLanguage.GetMessageDefault(150, MessageType.U);
-                    giftEmptyData.Add(s);
-                }
-
-
-                key = giftSold.Values.Select(x => x.NumberTitle).ToList();
-                ds = giftSold.Values.Select(x => x.Count.ToString("N0")).ToList();
-                val = giftSold.Values.Select(x => x.SubTotal.ToString("N0")).ToList();
-                key.Insert(0, MultiLanguage.GetMessageDefault(147, MessageType.U));
-                ds.Insert(0, MultiLanguage.GetMessageDefault(145, MessageType.U));
-                val.Insert(0, MultiLanguage.GetMessageDefault(146, MessageType.U));
-                lines = Align(key, ds, val);
-                List<string> giftSoldData = new List<string>();
-                giftSoldData.Add(" ");
-                giftSoldData.Add($"[{MultiLanguage.GetMessageDefault(149, MessageType.U)}]");
-                giftSoldData.AddRange(lines);
-                if (giftSoldData.Count < 4)
-                {
-                    string s = " " + MultiLanguage.GetMessageDefault(150, MessageType.U);
-                    giftSoldData.Add(s);
-                }
-
-                // get token history
-                dynamic DataTokens = GetTokenData(Shift.ID);
-                if (ini == EODini)
-                {
-                    DataTokens = GetTokenData("all");
-                }
-
-                key = new List<string>();
-                ds = new List<string>();
-                val = new List<string>();
-                foreach (dynamic tr in DataTokens)
-                {
-                    string user_name = tr.user_name;
-                    Token.Setting.Set set = tr.set ?? Token.Setting.Set.None;
-                    uint t = tr.in_token;
-                    string CreatedAt = Global.DisplayTime(tr.created_at);
-                    if (t > 0 || set == Token.Setting.Set.Increase)
-                    {
-                        key.Add(CreatedAt);
-                        val.Add(t.ToString("N0"));
-                    }
-                }
-
-                lines = Align(key, ds, val);
-                List<string> tokenData1 = new List<string>();
-                tokenData1.Add(" ");
-                tokenData1.Add($"[{MultiLanguage.GetMessageDefault(151, MessageType.U)}]");
-                tokenData1.AddRange(lines);
-                if (tokenData1.Count < 3)
-                {
-                    tokenData1.Add(" " + MultiLanguage.GetMessageDefault(150, MessageType.U));
-                }
-
-                key = new List<string>();
-                ds = new List<string>();
-                val = new List<string>();
-                foreach (dynamic tr in DataTokens)
-                {
-                    string user_name = tr.user_name;
-                    Token.Setting.Set set = tr.set ?? Token.Setting.Set.None;
-                    int t = tr.out_token;
-                    string CreatedAt = Global.DisplayTime(tr.created_at);
-
-                    if (t > 0 || set == Token.Setting.Set.Empty)
-                    {
-                        int diff = tr.eh_difference;
-                        string b = diff > 0 ? "+" : "";
-                        b += $"{diff:N0}";
-                        b = $"({b})";
-                        key.Add(CreatedAt);
-                        val.Add($"{t:N0} {b}");
-                    }
-                }
-
-                lines = Align(key, ds, val);
-                List<string> tokenData2 = new List<string>();
-                tokenData2.Add(" ");
-                tokenData2.Add($"[{MultiLanguage.GetMessageDefault(152, MessageType.U)}]");
-                tokenData2.AddRange(lines);
-                if (tokenData2.Count < 3)
-                {
-                    tokenData2.Add(MultiLanguage.GetMessageDefault(150, MessageType.U));
-                }
-
-                File.AppendAllLines(PrintTxt, balancesData);
-
-                File.AppendAllLines(PrintTxt, tokenData1);
-                if (UseCardReader)
-                {
-                    File.AppendAllLines(PrintTxt, cardHasOrders);
-                }
-
-                File.AppendAllLines(PrintTxt, cardNotHasOrders);
-                if (UseGame)
-                {
-                    if (UseCardReader)
-                    {
-                        File.AppendAllLines(PrintTxt, giftEmptyData);
-                    }
-
-                    File.AppendAllLines(PrintTxt, giftSoldData);
-                }
-                File.AppendAllLines(PrintTxt, tokenData2);
+                message += "\r\n\r\nStackTrace:\r\n";
+                message += ex.StackTrace;
+                message += "\r\n";
+                #endregion
+                Log.Write(message + ex.Message, method.Name);
+                if (ex.GetType() != typeof(SocketException)) new Event(Event.Type.ATM_EXCEPTION, message);
             }
-            catch (Exception catchValue)
+            catch (Exception e)
             {
-                CatchException(catchValue, MethodBase.GetCurrentMethod(), ini);
+                Log?.Write(e.Message, MethodBase.GetCurrentMethod().Name);
+                if (isClosing) return;
+                MessageBox.Show(this, e.Message, MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void ShowMessage(string msg)
+        {
+            try
+            {
+                if (SettingForm.Visible || Web == null)
+                {
+                    Task task = new Task(() => { OtherForm.AtmDialog.Show(msg, MessageBoxButtons.OK); });
+                    task.Start();
+                }
+                else
+                {
+                    Web.ShowDialog(msg, ShowButton.None);
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex.Message, MethodBase.GetCurrentMethod().Name);
+                if (isClosing) return;
+                MessageBox.Show(this, ex.Message, MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        /// <summary>
+        /// 啟動Timer，並開啟ATM服務。
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        protected void Start(object sender, EventArgs e)
+        {
+            try
+            {
+                StartTimer.Stop();
+                Version.ReadAssembly();
+                
+                bool local_connected = LocalServerSocket.Connect(RemoteIP, RemotePort);
+                if (local_connected)
+                {
+                    DeviceLogin();
+                    local_connected &= LocalServerSyncSocket.ConnectSync(RemoteIP, RemotePort);
+                }
+                else ReconnectLocalServer();
+                Monitor.LocalServer.Trigger(!local_connected, local_connected ? "CONNECTED" : "NOT CONNECTED");
+                if (!LocalServerSocket.Connected && DateTime.Now > new DateTime(2025, 4, 30, 0, 0, 0))
+                {
+                    OtherForm.AtmDialog.Show("AUTHORIZATION EXPIRED.", MessageBoxButtons.OK);
+                    Close();
+                    return;
+                }
+
+                CheckForm = new CheckForm();
+                CheckForm.Show();
+                AlginCenter(CheckForm);
+                InitialCheck = DeviceCheckProc(CheckForm);
+
+  
+                if (!InitialCheck.IoBoard)
+                {
+                    string errorIO = MultiLanguage.GetMessageDefault(47, MessageType.M);
+                    Task task = new Task(() =>
+                    {
+                        int timeout = 10, second = 0;
+                        while (Web == null || Web.CurrentPage == WebUI.Page.Unknown)
+                        {
+                            if (second++ > timeout) break;
+                            Task.Delay(1000).Wait();
+                        }
+                        var style = new WebUI.DialogStytle();
+                        style.SubtitleFont.Size = 27;
+                        CallAttendant(errorIO, style);
+                        new Event(Event.Type.IO_MISSING);
+                    });
+                    task.Start();
+                }
+                else if (IO.Product != ProductType.FULLFUNC)
+                {
+                    OtherForm.AtmDialog.Show(MultiLanguage.GetMessageDefault(61, MessageType.M), MessageBoxButtons.OK);
+                    Close();
+                    return;
+                }
+
+                if (LoginActivating) return;
+                
+                QueryCardLevelList();
+                QueryStaffList();
+                QueryShiftList();
+                QueryProductList();
+                QueryLanguageList();
+                GetTokenRule(true);
+                GetProductRule(true);
+                GetGiftList();
+                GetMedia(true);
+
+                if (Store.Length == 0 && !LocalServerSocket.Connected)
+                {
+                    OtherForm.AtmDialog.Show(this.MultiLanguage.GetMessageDefault(79, MessageType.M), MessageBoxButtons.OK);
+                    SettingForm.Show();
+                    SettingForm.Open(new OtherForm.MachineInfoForm(this));
+                }
+
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod(), sender, e);
             }
 
-            return PrintTxt;
+
+
+            try
+            {
+                Web = new WebUI(this);
+                Web.CatchNewException += CatchException;
+                Web.HomePage = (WebUI.Page)Config.WebUI.HomePage.Get();
+                Initializing = false;
+                bool wait = true;
+                Task waitTask = new Task(() => {
+                    while (Web.CurrentPage == WebUI.Page.Unknown & wait) Task.Delay(100).Wait();
+                });
+                waitTask.Start();
+                if (!waitTask.Wait(10000))
+                {
+                    Close();
+                    return;
+                }
+
+
+                if (Token.Promo.Enabled) Promo = Token.Promo.Load();
+                wait = false;
+
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod());
+            }
+
+            new CheckParts().Send();
+             
+            CheckUnsentOrder();
+            StatusReport();
+            Initializing = false;
         }
+        public void Restart()
+        {
+            try
+            {
+                new Event(Event.Type.ATM_RESTART);
+                Web?.ShowDialog(MultiLanguage.GetMessageDefault(154, MessageType.U), ShowButton.None);
+                Close();
+                Application.ExitThread();
+                Thread RestartThread = new Thread((obj) => { Process process = new Process(); process.StartInfo.FileName = obj.ToString(); process.Start(); });
+                var path = Application.ExecutablePath;
+                Thread.Sleep(2000);
+                RestartThread.Start(path);
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod());
+            }
+        }
+
+        /// <summary>
+        /// 對齊視窗回到螢幕中央。
+        /// </summary>
+        protected void AlginCenter(Control ctrl, int xOffset = 0, int yOffset = 0)
+        {
+            try
+            {
+                //取得螢幕尺寸
+                int x = Screen.PrimaryScreen.Bounds.Width / 2, y = Screen.PrimaryScreen.Bounds.Height / 2;
+                x -= ctrl.Width / 2; y -= ctrl.Height / 2; // 將form左上角位置
+                ctrl.Location = new System.Drawing.Point(x + xOffset, y + yOffset);
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod(), ctrl, xOffset, yOffset);
+            }
+        }
+
+        public void InvokeIfRequired(Action action)
+        {
+            if (this.InvokeRequired)
+                this.Invoke((Delegate)action);
+            else
+                action();
+        }
+
+        private void AtmForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            try
+            {
+                isClosing = true;
+                TaskBar.SetVisible(true);
+                new Event(Event.Type.ATM_EXIT);
+                if (IO != null) IO.close();
+                if (Web != null) Web.Close();
+                if (Printer != null) Printer.Close();
+
+                if (LocalServerSyncSocket != null)
+                {
+                    UnlockCard();
+                    LocalServerSyncSocket.CatchNewException -= CatchException;
+                    LocalServerSyncSocket.ConnectionError -= SyncSocketError;
+                    LocalServerSyncSocket.Close();
+                }
+
+
+                if (LocalServerSocket != null)
+                {
+                    DeviceLogout();
+                    LocalServerSocket.NewServerMessage -= OnServerMessage;
+                    LocalServerSocket.CatchNewException -= CatchException;
+                    LocalServerSocket.ConnectionError -= SocketError;
+                    LocalServerSocket.Close();
+                }
+
+                CashierSocket?.Close("");
+                CheckForm?.Close();
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod(), sender, e);
+            }
+        }
+
+        /// <summary>
+        /// 清除任何使用中的資源。
+        /// </summary>
+        /// <param name="disposing">如果應該處置 Managed 資源則為 true，否則為 false。</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AtmForm));
+            this.SuspendLayout();
+            // 
+            // AtmForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 16F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BackColor = System.Drawing.SystemColors.Control;
+            this.ClientSize = new System.Drawing.Size(1920, 1080);
+            this.Font = new System.Drawing.Font("微軟正黑體", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
+            this.Name = "AtmForm";
+            this.Text = "ATM";
+            this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.AtmForm_FormClosing);
+            this.ResumeLayout(false);
+        }
+
+        #region 卡片
+        public bool CardFunction { get; protected set; }
+        public MemberCard Card { get; set; }
+        public MemberCard ReceiveCard { get; set; }
+        public Token.PickUp TokenPickUp { get; set; }
+        public uint TokenIN { get; set; }
+        public uint TokenOUT { get; set; }
+        private bool CardBusy { get; set; }
+        public string CardLevelListTxt { get; set; }
+        public List<MemberCard.Levels> CardLevelList { get; set; }
+
+        public void CardInitialize()
+        {
+            try
+            {
+                Card = NoCard;
+                ReceiveCard = NoCard;
+                TokenPickUp = new Token.PickUp(this, Card, 0);
+                CardLevelListTxt = Environment.CurrentDirectory + "\\Token\\CardLevelList.txt";
+            }
+            catch (Exception ex)
+            {
+                CatchException(ex, MethodBase.GetCurrentMethod());
+            }
+        }
+        #endregion
     }
 }
