@@ -87,7 +87,7 @@ namespace Elnevio
         /// <summary>
         /// 開啟多執行緒中持續讀入資料
         /// </summary>
-        public static System.Threading.Thread ReadThread;
+        public static Thread ReadThread;
 
         /// <summary>
         /// Constructor
@@ -339,20 +339,20 @@ namespace Elnevio
         /// <returns>傳送狀態。true:成功 false:失敗</returns>
         public bool TurnBackLight(bool white, bool red, bool green)
         {
-            byte[] buzzer = new byte[7];
+            byte[] led = new byte[7];
 
-            buzzer[0] = 0x55;
-            buzzer[1] = 0xAA;
-            buzzer[2] = 0x24; // LED 控制
-            buzzer[3] = 0x01;
-            buzzer[4] = 0x00;
+            led[0] = 0x55;
+            led[1] = 0xAA;
+            led[2] = 0x24; // LED 控制
+            led[3] = 0x01;
+            led[4] = 0x00;
             byte bLED = 0;
             if (white) { bLED++; }
             if (red) { bLED += 2; }
             if (green) { bLED += 4; }
-            buzzer[5] = bLED;
-            buzzer[6] = GetCheckSum(buzzer);
-            return SendData(buzzer);
+            led[5] = bLED;
+            led[6] = GetCheckSum(led);
+            return SendData(led);
         }
 
         /// <summary>
@@ -485,10 +485,10 @@ namespace Elnevio
         {
             do
             {
-                byte[] gettedData = ReadData();
-                if (gettedData != null)
+                byte[] receivedData = ReadData();
+                if (receivedData != null)
                 {
-                    switch (gettedData[2])
+                    switch (receivedData[2])
                     {
                         case 0x30: // 被動模式操作確認 LED && 啟用掃描模式(CMDX06、CMDX0A)
                             ReadingMode = ReadMode.Cmd;
@@ -501,9 +501,9 @@ namespace Elnevio
                             break;
                     }
 
-                    OnReadData?.Invoke(gettedData);
+                    OnReadData?.Invoke(receivedData);
 
-                    gettedData = null;
+                    receivedData = null;
                 }
             } while (Reading);
         }

@@ -37,7 +37,7 @@ namespace Token
 
         public bool OK { get; set; }
 
-        public delegate void AlertCallBack(string message, Level ch);
+        public delegate void AlertCallBack(string message, Level level);
         public event AlertCallBack FullAlert;
         public event AlertCallBack LowAlert;
 
@@ -124,135 +124,135 @@ namespace Token
             }
         }
 
-        public static Level operator ++(Level ch)
+        public static Level operator ++(Level level)
         {
             try
             {
-                if (ch.Value < UInt32.MaxValue)
+                if (level.Value < UInt32.MaxValue)
                 {
-                    ch.Value++;
+                    level.Value++;
                 }
-                ch.CheckOK();
-                ch.INI.WriteUnsignedInteger(ch.iniSection, "Level", ch.Value);
+                level.CheckOK();
+                level.INI.WriteUnsignedInteger(level.iniSection, "Level", level.Value);
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
             }
-            return ch;
+            return level;
         }
-        public static Level operator --(Level ch)
+        public static Level operator --(Level level)
         {
             try
             {
-                if (ch.Value > 0)
+                if (level.Value > 0)
                 {
-                    ch.Value--;
+                    level.Value--;
                 }
-                ch.CheckOK();
-                ch.INI.WriteUnsignedInteger(ch.iniSection, "Level", ch.Value);
+                level.CheckOK();
+                level.INI.WriteUnsignedInteger(level.iniSection, "Level", level.Value);
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
             }
-            return ch;
+            return level;
         }
-        public static Level operator +(Level ch, UInt32 add)
+        public static Level operator +(Level level, UInt32 add)
         {
             try
             {
-                if (ch.Value + add <= UInt32.MaxValue)
+                if (level.Value + add <= UInt32.MaxValue)
                 {
-                    ch.Value += add;
-                }
-                else
-                {
-                    ch.Value = 0xFFFFFFFF;
-                }
-                ch.CheckOK();
-                ch.INI.WriteUnsignedInteger(ch.iniSection, "Level", ch.Value);
-            }
-            catch (System.Exception ex)
-            {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
-            }
-            return ch;
-        }
-        public static Level operator -(Level ch, UInt32 minus)
-        {
-            try
-            {
-                if (ch.Value >= minus)
-                {
-                    ch.Value -= minus;
+                    level.Value += add;
                 }
                 else
                 {
-                    ch.Value = 0;
+                    level.Value = UInt32.MaxValue;
                 }
-                ch.CheckOK();
-                ch.INI.WriteUnsignedInteger(ch.iniSection, "Level", ch.Value);
+                level.CheckOK();
+                level.INI.WriteUnsignedInteger(level.iniSection, "Level", level.Value);
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
             }
-            return ch;
+            return level;
+        }
+        public static Level operator -(Level level, UInt32 minus)
+        {
+            try
+            {
+                if (level.Value >= minus)
+                {
+                    level.Value -= minus;
+                }
+                else
+                {
+                    level.Value = 0;
+                }
+                level.CheckOK();
+                level.INI.WriteUnsignedInteger(level.iniSection, "Level", level.Value);
+            }
+            catch (System.Exception ex)
+            {
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
+            }
+            return level;
         }
 
-        public static bool operator >(Level ch, UInt32 value)
+        public static bool operator >(Level level, UInt32 value)
         {
             var result = false;
             try
             {
-                result = ch.Value > value;
+                result = level.Value > value;
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
             }
             return result;
         }
 
-        public static bool operator <(Level ch, UInt32 value)
+        public static bool operator <(Level level, UInt32 value)
         {
             var result = false;
             try
             {
-                result = ch.Value < value;
+                result = level.Value < value;
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
             }
             return result;
         }
 
-        public static bool operator >=(Level ch, UInt32 value)
+        public static bool operator >=(Level level, UInt32 value)
         {
             var result = false;
             try
             {
-                result = ch.Value >= value;
+                result = level.Value >= value;
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
             }
             return result;
         }
 
-        public static bool operator <=(Level ch, UInt32 value)
+        public static bool operator <=(Level level, UInt32 value)
         {
             var result = false;
             try
             {
-                result = ch.Value <= value;
+                result = level.Value <= value;
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), ch);
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), level);
             }
             return result;
         }
@@ -288,7 +288,7 @@ namespace Token
             }
             catch (System.Exception ex)
             {
-                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod()); ;
+                ATM.AtmForm.NewException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod());
             }
             return this.OK;
         }
@@ -303,8 +303,8 @@ namespace Token
                     {
                         double currentvalue = Value;
                         double maxvalue = Max;
-                        double keyrate = Math.Ceiling((currentvalue / maxvalue) * 100) / 100;
-                        this.ControlUI.Text = keyrate.ToString("P0");
+                        double fillRate = Math.Ceiling((currentvalue / maxvalue) * 100) / 100;
+                        this.ControlUI.Text = fillRate.ToString("P0");
                     }
                     else
                     {
