@@ -26,7 +26,7 @@ namespace ATM
             {
                 dynamic obj = new JObject();
 
-                obj.action = "556";
+                obj.action = AtmAction.ShowColorDialog;
                 obj.data = new JObject();
                 obj.data.title = title;
                 obj.data.sub_title = subTitle;

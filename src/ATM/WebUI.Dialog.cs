@@ -23,7 +23,7 @@ namespace ATM {
         public void ShowDialog(string text, ShowButton show = ShowButton.OK, int code = 0) {
             try {
                 dynamic data = new JObject();
-                data.action = "554";
+                data.action = AtmAction.ShowDialog;
                 data.code = code;
                 data.data = new JObject();
                 data.data.text = text;

@@ -84,7 +84,7 @@ namespace ATM
                                 Token.Promo _promo = MainForm.Promo;
                                 if (_promo.Incoming || _promo.Error)
                                 {
-                                    var send = new { action = "592", data = new { amount = MainForm.Promo.CashAccumulation } };
+                                    var send = new { action = AtmAction.PromoAmount, data = new { amount = MainForm.Promo.CashAccumulation } };
                                     Task promo_amount = new Task(() =>
                                     {
                                         Send(send.action, send.data);
@@ -93,7 +93,7 @@ namespace ATM
                                         while (what_is_status != 0 && (CurrentPage == Page.Promo || CurrentPage == Page.BuyToken))
                                         {
                                             what_is_status = _promo.CalculateWebStatus();
-                                            Send("592", new { amount = MainForm.Promo.CashAccumulation });
+                                            Send(AtmAction.PromoAmount, new { amount = MainForm.Promo.CashAccumulation });
                                             Thread.Sleep(300);
                                         }
                                     });

@@ -11,7 +11,7 @@ namespace ATM
 			try
 			{
 				dynamic b = new JObject();
-				b.action = "501";
+				b.action = AtmAction.Status;
 				b.data = new JObject();
 				b.data.status = new JObject();
 				b.data.status.server = 1;

@@ -26,7 +26,7 @@ namespace ATM
             try
             {
                 dynamic res = new JObject();
-                res.action = "511";
+                res.action = AtmAction.TokenSent;
                 res.data = new JObject();
                 res.data.amount = cash;
                 res.data.token = token;
@@ -45,7 +45,7 @@ namespace ATM
             try
             {
                 dynamic res = new JObject();
-                res.action = "534";
+                res.action = AtmAction.TokenSentCount;
                 res.data = new JObject();
                 res.data.token = token;
 
@@ -62,7 +62,7 @@ namespace ATM
             try
             {
                 dynamic res = new JObject();
-                res.action = "526";
+                res.action = AtmAction.SetToken;
                 res.data = new JObject();
                 res.data.token = token;
                 res.data.max_pick = MainForm.TokenLevel.Value;

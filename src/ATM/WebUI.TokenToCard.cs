@@ -7,7 +7,7 @@ namespace ATM {
         public void ShowTokenToCard(uint tokenIN, uint tokenOUT) {
             try {
                 dynamic packet = new JObject();
-                packet.action = "514";
+                packet.action = AtmAction.ShowTokenToCard;
                 packet.data = new JObject();
                 packet.data.in_token = (uint)tokenIN;
                 packet.data.out_token = (uint)tokenOUT;
@@ -22,7 +22,7 @@ namespace ATM {
                     page = this.HomePage;
                 }
                 dynamic packet = new JObject();
-                packet.action = "502";
+                packet.action = AtmAction.Redirect;
                 packet.redirect_to = ((int)page).ToString();
                 Send(packet.ToString());
             }
@@ -36,7 +36,7 @@ namespace ATM {
                 for (; token > (max * level / length) && level <= length; level++);
 
                 dynamic packet = new JObject();
-                packet.action = "593";
+                packet.action = AtmAction.TokenLevel;
                 packet.data = new JObject();
                 packet.data.token_level = level;
                 Send(packet.ToString());

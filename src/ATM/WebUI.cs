@@ -130,7 +130,7 @@ namespace ATM {
 		/// </summary>
 		public Process Chrome { get; set; }
 		Dictionary<Page, System.Timers.Timer> IdleType = new Dictionary<Page, System.Timers.Timer>();
-		private List<string> UserAction { get; set; } = new List<string>() { "503", "512", "515", "519", "522", "526", "531", "533", "555" };
+		private List<string> UserAction { get; set; } = new List<string>() { AtmAction.HomeClick, AtmAction.SelectStorage, AtmAction.PickUpCheckIdentity, AtmAction.CashToCardCheckIdentity, AtmAction.TokenToCard, AtmAction.SetToken, AtmAction.GetGift, AtmAction.GameOver, AtmAction.DialogOnClick };
 		/// <summary>
 		/// New Browser
 		/// </summary>

@@ -120,7 +120,7 @@ namespace Token
 
                 Save();
 
-                var json = new { action = "592", data = new { amount = CashAccumulation } };
+                var json = new { action = AtmAction.PromoAmount, data = new { amount = CashAccumulation } };
                 MainForm.Web.Send(JsonConvert.SerializeObject(json));
             }
             catch (Exception e)
