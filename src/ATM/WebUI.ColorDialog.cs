@@ -20,7 +20,7 @@ namespace ATM
 
         #region Dialog
 
-        public void ShowColorDialog(string title, string subTitle = "", DialogStytle stytle = null)
+        public void ShowColorDialog(string title, string subTitle = "", DialogStytle style = null)
         {
             try
             {
@@ -35,17 +35,17 @@ namespace ATM
                 obj.data.show_btn_cancel = false;
                 obj.data.type = DialogColor.Red;
 
-                if (stytle != null)
+                if (style != null)
                 {
-                    obj.data.show_btn_ok = stytle.Buttons.HasFlag(ShowButton.OK);
-                    obj.data.show_btn_cancel = stytle.Buttons.HasFlag(ShowButton.Cancel);
-                    obj.data.type = stytle.Color;
+                    obj.data.show_btn_ok = style.Buttons.HasFlag(ShowButton.OK);
+                    obj.data.show_btn_cancel = style.Buttons.HasFlag(ShowButton.Cancel);
+                    obj.data.type = style.Color;
 
-                    obj.data.title_size = stytle.TitleFont.Size;
-                    obj.data.title_align = stytle.TitleFont.Align;
+                    obj.data.title_size = style.TitleFont.Size;
+                    obj.data.title_align = style.TitleFont.Align;
 
-                    obj.data.sub_title_size = stytle.SubtitleFont.Size;
-                    obj.data.sub_title_align = stytle.SubtitleFont.Align;
+                    obj.data.sub_title_size = style.SubtitleFont.Size;
+                    obj.data.sub_title_align = style.SubtitleFont.Align;
                 }
 
                 Send(obj.ToString());

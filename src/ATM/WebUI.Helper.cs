@@ -15,7 +15,7 @@ namespace ATM
         {
             try
             {
-                var SessionID = null as string;
+                string SessionID = null;
                 {
                     var Count = 3;
                     while (CurrentSession == null && Count-- > 0)

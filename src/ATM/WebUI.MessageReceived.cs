@@ -88,11 +88,11 @@ namespace ATM
                                     Task promo_amount = new Task(() =>
                                     {
                                         Send(send.action, send.data);
-                                        int what_is_status;
-                                        what_is_status = _promo.CalculateWebStatus();
-                                        while (what_is_status != 0 && (CurrentPage == Page.Promo || CurrentPage == Page.BuyToken))
+                                        int webStatus;
+                                        webStatus = _promo.CalculateWebStatus();
+                                        while (webStatus != 0 && (CurrentPage == Page.Promo || CurrentPage == Page.BuyToken))
                                         {
-                                            what_is_status = _promo.CalculateWebStatus();
+                                            webStatus = _promo.CalculateWebStatus();
                                             Send(AtmAction.PromoAmount, new { amount = MainForm.Promo.CashAccumulation });
                                             Thread.Sleep(300);
                                         }
@@ -221,10 +221,10 @@ namespace ATM
                             return;
                         }
                         Busy = true;
-                        uint num = Convert.ToUInt32(act_json.data.token);
+                        uint token = Convert.ToUInt32(act_json.data.token);
                         rp = new Reply();
                         rp.action = act;
-                        rp.success = MainForm.CardToToken(num);
+                        rp.success = MainForm.CardToToken(token);
                         break;
 
                     case AtmAction.GetGiftList:
@@ -298,8 +298,7 @@ namespace ATM
 
                     case AtmAction.HomeClick:
                         HomeClick = act_json.function;
-                        Button home_click = HomeClick;
-                        switch (home_click)
+                        switch (HomeClick)
                         {
                             case Button.BuyToken:
                                 if (MainForm.TokenOnSale)
@@ -454,8 +453,7 @@ namespace ATM
                 }
                 if (rp != null)
                 {
-                    string act_reply = rp.ToString();
-                    Send(act_reply);
+                    Send(rp.ToString());
                 }
             }
             catch (Exception e)

@@ -169,7 +169,7 @@ public partial class WebUI
 	{
 		try
 		{
-			if (sender as System.Timers.Timer == StopIdleTimer || MainForm.Paused)
+			if (sender == StopIdleTimer || MainForm.Paused)
 			{
 				Idle = IdleStatus.Stop;
 			}

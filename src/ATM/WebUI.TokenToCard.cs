@@ -9,8 +9,8 @@ namespace ATM {
                 dynamic packet = new JObject();
                 packet.action = AtmAction.ShowTokenToCard;
                 packet.data = new JObject();
-                packet.data.in_token = (uint)tokenIN;
-                packet.data.out_token = (uint)tokenOUT;
+                packet.data.in_token = tokenIN;
+                packet.data.out_token = tokenOUT;
                 Send(packet.ToString());
             }
             catch(Exception ex) { CatchException(ex, MethodBase.GetCurrentMethod()); }

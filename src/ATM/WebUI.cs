@@ -184,7 +184,7 @@ namespace ATM {
 
 				// Process
 				if (!MainForm.DebugMode){
-					foreach (Process Close in Process.GetProcessesByName("Chrome")) { Close.Kill(); }
+					foreach (Process chrome in Process.GetProcessesByName("Chrome")) { chrome.Kill(); }
 				}
 				Chrome = Process.Start("Chrome.exe", "--kiosk --incognito --disable-pinch --overscroll-history-navigation=0 " + URL);
 				SetForeground();

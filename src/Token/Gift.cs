@@ -151,8 +151,8 @@ namespace Token
                     token.sent = this.Sending.Sent;
                     token.unsent = this.Sending.Unsent;
                 }
-                string t = JsonConvert.SerializeObject(token, Formatting.Indented);
-                this.TokenFile = TokenUnsentLog.Write(t, filePath: file);
+                string text = JsonConvert.SerializeObject(token, Formatting.Indented);
+                this.TokenFile = TokenUnsentLog.Write(text, filePath: file);
                 if (Sending.Status == Sending.Step.Done)
                 {
                     TokenLog.MoveFrom(this.TokenFile);

@@ -37,7 +37,7 @@ namespace Token
         private DateTime end = DateTime.MaxValue;
         private static string Path { get; set; } = AtmForm.TokenFolder + "\\Promo.txt";
 
-        internal bool Starting => ((int)Status > (int)Step.None) && ((int)Status < (int)Step.Completed);
+        internal bool Starting => (Status > Step.None) && (Status < Step.Completed);
         internal bool Incoming => Status == Step.Income;
         internal bool Finished => Status == Step.Completed || Status == Step.Availed;
         internal bool Canceled => Status == Step.Completed && CashAccumulation == 0 && CashIncoming.Count == 0;

@@ -35,7 +35,7 @@ namespace Token
             Unsent = total;
             if (Sent >= Total) Status = Step.Done;
             else Status = Step.Ready;
-            ReflashUI();
+            RefreshUI();
         }
 
         public Sending Start()
@@ -62,11 +62,11 @@ namespace Token
             {
                 Status = Step.Failed;
             }
-            ReflashUI();
+            RefreshUI();
             return this;
         }
 
-        private Sending ReflashUI()
+        private Sending RefreshUI()
         {
             if (TotalUI != null) TotalUI.Text = Total.ToString();
             if (SentUI != null) SentUI.Text = Sent.ToString();
@@ -86,7 +86,7 @@ namespace Token
                 Unsent = 0;
             }
             if (Status == Step.Doing) Sending.OutTimer?.Restart();
-            ReflashUI();
+            RefreshUI();
             return this;
         }
 

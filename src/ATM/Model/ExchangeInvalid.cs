@@ -11,16 +11,16 @@ namespace ATM
     public string created_at { get; set; }
     public static ExchangeInvalid Parse(string json)
     {
-      ExchangeInvalid order = null;
+      ExchangeInvalid invalid = null;
       try
       {
-        order = JsonConvert.DeserializeObject<ExchangeInvalid>(json);
+        invalid = JsonConvert.DeserializeObject<ExchangeInvalid>(json);
       }
       catch (Exception ex)
       {
         CatchException?.Invoke(ex, System.Reflection.MethodBase.GetCurrentMethod(), json);
       }
-      return order;
+      return invalid;
     }
 
   }
