@@ -166,7 +166,7 @@ namespace ATM
 		/// <summary>
 		/// 完全鎖機、整台機器當機呼叫服務 (room live、彩登、調分、異常登出)
 		/// </summary>
-		public void CallAttendant(string message, WebUI.DialogStytle stytle = null)
+		public void CallAttendant(string message, WebUI.DialogStyle stytle = null)
 		{
 			try
 			{
@@ -207,7 +207,7 @@ namespace ATM
 		/// <summary>
 		/// 擺機要影響畫面 只剩下interface (借分異常登出、短線超過限制時間)
 		/// </summary>
-		public void CallOutOfService(string message = "", WebUI.DialogStytle stytle = null)
+		public void CallOutOfService(string message = "", WebUI.DialogStyle stytle = null)
 		{
 			try
 			{
@@ -262,7 +262,7 @@ namespace ATM
 				}
 				else
 				{
-                    WebUI.DialogStytle dialog = pause?.Dialog ?? (new WebUI.DialogStytle
+                    WebUI.DialogStyle dialog = pause?.Dialog ?? (new WebUI.DialogStyle
                     {
                         SubtitleFont = new WebUI.Font { Size = 36 }
                     });

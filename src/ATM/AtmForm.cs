@@ -253,7 +253,7 @@ namespace ATM
                             if (second++ > timeout) break;
                             Task.Delay(1000).Wait();
                         }
-                        var style = new WebUI.DialogStytle();
+                        var style = new WebUI.DialogStyle();
                         style.SubtitleFont.Size = 27;
                         CallAttendant(errorIO, style);
                         new Event(Event.Type.IO_MISSING);

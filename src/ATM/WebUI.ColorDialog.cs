@@ -20,7 +20,7 @@ namespace ATM
 
         #region Dialog
 
-        public void ShowColorDialog(string title, string subTitle = "", DialogStytle style = null)
+        public void ShowColorDialog(string title, string subTitle = "", DialogStyle style = null)
         {
             try
             {

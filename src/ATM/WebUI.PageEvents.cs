@@ -22,7 +22,7 @@ public partial class WebUI
 		public int Size { get; set; } = 96;
 		public AlignTo Align { get; set; } = AlignTo.Center;
 	}
-	public class DialogStytle :JsonFormat
+	public class DialogStyle :JsonFormat
 	{
 		public ShowButton Buttons { get; set; }
 		public DialogColor Color { get; set; } = DialogColor.Red;

@@ -20,7 +20,7 @@ namespace Token
         private uint sent { get; set; } = 0;
         public uint Sent { get { return sent; } set { sent = value; Count(); } }
         public uint Unsent { get; set; } = 0;
-        public int Differrnce { get; set; } = 0;
+        public int Difference { get; set; } = 0;
         public Step Status { get; set; }
         public Control TotalUI { get; set; }
         public Control SentUI { get; set; }
@@ -77,7 +77,7 @@ namespace Token
 
         private Sending Count()
         {
-            Differrnce = (int)Sent - (int)Total;
+            Difference = (int)Sent - (int)Total;
             Unsent = (Total - Sent);
             Status = Step.Doing;
             if (Sent >= Total)

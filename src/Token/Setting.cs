@@ -112,7 +112,7 @@ namespace Token
 					case Set.Empty:
 						log.book_target = MainForm.Emptying.Total;
 						log.out_token = Value;
-						log.eh_difference = MainForm.Emptying.Differrnce;
+						log.eh_difference = MainForm.Emptying.Difference;
 						break;
 				}
 				string text = log.ToString(false);

@@ -10,7 +10,7 @@ namespace ATM
     public static List<string> MessageList => List?.Select(p => p.Message).ToList();
     public string Title { get; set; }
     public string Message { get; set; }
-    public WebUI.DialogStytle Dialog { get; set; }
+    public WebUI.DialogStyle Dialog { get; set; }
 
     public bool Equals(Pause p)
     {

@@ -102,7 +102,7 @@ namespace ATM.OtherForm
                 MainForm.Staff.Setting.Empty(sending.Sent);
                 MainForm.TokenLevel.SetLevel(0);
                 MainForm.CheckLevel(false);
-                if (sending.Differrnce != 0)
+                if (sending.Difference != 0)
                 {
                     string msg = string.Format("Book Value={0},Dispensed={1}", sending.Total, sending.Sent);
                     new ATM.Monitor.Event(Monitor.Event.Type.EH_DIFFERENCE, msg, 0);
