@@ -124,8 +124,8 @@ namespace ATM
                         };
                         if (act_json.banner == 1)
                         {
-                            Reply _rp = MainForm.GetMedia();
-                            rp.data.Merge(_rp.data);
+                            Reply media = MainForm.GetMedia();
+                            rp.data.Merge(media.data);
                         }
                         break;
 

@@ -10,36 +10,36 @@ namespace ATM
 		{
 			try
 			{
-				dynamic b = new JObject();
-				b.action = AtmAction.Status;
-				b.data = new JObject();
-				b.data.status = new JObject();
-				b.data.status.server = 1;
-				b.data.status.sensor = 1;
-				b.data.status.token = 1;
-				b.data.status.coin = 1;
-				b.data.status.cash = 1;
+				dynamic packet = new JObject();
+				packet.action = AtmAction.Status;
+				packet.data = new JObject();
+				packet.data.status = new JObject();
+				packet.data.status.server = 1;
+				packet.data.status.sensor = 1;
+				packet.data.status.token = 1;
+				packet.data.status.coin = 1;
+				packet.data.status.cash = 1;
 				if (serverOK)
 				{
-					b.data.status.server = 0;
+					packet.data.status.server = 0;
 				}
 				if (sensorOK)
 				{
-					b.data.status.sensor = 0;
+					packet.data.status.sensor = 0;
 				}
 				if (tokenOK)
 				{
-					b.data.status.token = 0;
+					packet.data.status.token = 0;
 				}
 				if (cashOK)
 				{
-					b.data.status.coin = 0;
+					packet.data.status.coin = 0;
 				}
 				if (cashOK)
 				{
-					b.data.status.cash = 0;
+					packet.data.status.cash = 0;
 				}
-				Send(b.ToString());
+				Send(packet.ToString());
 			}
 			catch (Exception ex)
 			{
