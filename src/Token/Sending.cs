@@ -20,7 +20,7 @@ namespace Token
         private uint sent { get; set; } = 0;
         public uint Sent { get { return sent; } set { sent = value; Count(); } }
         public uint Unsent { get; set; } = 0;
-        public int Differrnce { get; set; } = 0;
+        public int Difference { get; set; } = 0;
         public Step Status { get; set; }
         public Control TotalUI { get; set; }
         public Control SentUI { get; set; }
@@ -35,7 +35,7 @@ namespace Token
             Unsent = total;
             if (Sent >= Total) Status = Step.Done;
             else Status = Step.Ready;
-            ReflashUI();
+            RefreshUI();
         }
 
         public Sending Start()
@@ -62,11 +62,11 @@ namespace Token
             {
                 Status = Step.Failed;
             }
-            ReflashUI();
+            RefreshUI();
             return this;
         }
 
-        private Sending ReflashUI()
+        private Sending RefreshUI()
         {
             if (TotalUI != null) TotalUI.Text = Total.ToString();
             if (SentUI != null) SentUI.Text = Sent.ToString();
@@ -77,7 +77,7 @@ namespace Token
 
         private Sending Count()
         {
-            Differrnce = (int)Sent - (int)Total;
+            Difference = (int)Sent - (int)Total;
             Unsent = (Total - Sent);
             Status = Step.Doing;
             if (Sent >= Total)
@@ -86,7 +86,7 @@ namespace Token
                 Unsent = 0;
             }
             if (Status == Step.Doing) Sending.OutTimer?.Restart();
-            ReflashUI();
+            RefreshUI();
             return this;
         }
 
