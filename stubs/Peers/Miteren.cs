@@ -70,18 +70,18 @@ namespace Peers
             JObject reply = null;
             if (request.HttpMethod == "POST" && request.Url.AbsolutePath.TrimEnd('/') == "/api")
             {
-                var q = JObject.Parse(text);
-                var a = (string)q["action"];
+                var posted = JObject.Parse(text);
+                var action = (string)posted["action"];
                 var data = new JObject();
                 lock (Received)
                 {
-                    Received.Add(q);
-                    switch (a)
+                    Received.Add(posted);
+                    switch (action)
                     {
                         case "1111":
-                            var uuid = (string)q["data"]?["client_uuid"] ?? "";
+                            var uuid = (string)posted["data"]?["client_uuid"] ?? "";
                             var parts = new JArray();
-                            foreach (JObject part in q["data"]?["parts"] ?? new JArray())
+                            foreach (JObject part in posted["data"]?["parts"] ?? new JArray())
                             {
                                 var key = $"{uuid}/{part["type"]}/{part["serial_number"]}";
                                 if (!PartIds.ContainsKey(key)) PartIds[key] = PartIds.Count + 1;
@@ -92,7 +92,7 @@ namespace Peers
                             data["parts"] = parts;
                             break;
                         case "1114":
-                            var events = q["data"]?["device_events"] as JArray ?? new JArray();
+                            var events = posted["data"]?["device_events"] as JArray ?? new JArray();
                             Events.AddRange(events);
                             data["count"] = events.Count;
                             break;
@@ -100,11 +100,11 @@ namespace Peers
                             data["ip"] = request.RemoteEndPoint.Address.ToString();
                             break;
                         default:
-                            a = null;
+                            action = null;
                             break;
                     }
                 }
-                reply = new JObject { ["success"] = a != null, ["code"] = a != null ? 0 : 99, ["action"] = q["action"], ["message"] = a != null ? "OK" : "Unknown action.", ["data"] = data };
+                reply = new JObject { ["success"] = action != null, ["code"] = action != null ? 0 : 99, ["action"] = posted["action"], ["message"] = action != null ? "OK" : "Unknown action.", ["data"] = data };
             }
             var body = Encoding.UTF8.GetBytes(reply?.ToString(Formatting.None) ?? "Not found.");
             context.Response.StatusCode = reply == null ? 404 : 200;

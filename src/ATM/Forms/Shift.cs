@@ -14,23 +14,23 @@ namespace ATM
 {
     public class Shift 
     {
-        private DateTime account { get; set; }
+        private DateTime accountDay { get; set; }
         public static string PrintFolder { get; set; } = Environment.CurrentDirectory + @"\Token\ShiftPrint\";
 
         public DateTime AccountDay
         {
             get
             {
-                if (account == DateTime.MinValue)
+                if (accountDay == DateTime.MinValue)
                 {
                     string shiftDay = EODini.ReadString("ORDER", "ACCOUNT_DAY", DateTime.Now.ToString(Global.DateFormat));
-                    account = DateTime.Parse(shiftDay);                    
+                    accountDay = DateTime.Parse(shiftDay);                    
                 }
-                return account;
+                return accountDay;
             }
             protected set
             {
-                account = value;
+                accountDay = value;
                 EODini.WriteString("ORDER", "ACCOUNT_DAY", value.ToString(Global.DateFormat));
             }
 
@@ -78,9 +78,9 @@ namespace ATM
 
                 if (((JObject)data["data"]).Property("shifts") != null)
                 {
-                    foreach (JObject day in data["data"]["shifts"])
+                    foreach (JObject shift in data["data"]["shifts"])
                     {
-                        shifts.Add(new Shift(atm, day["id"].ToString(), day["title"].ToString()));
+                        shifts.Add(new Shift(atm, shift["id"].ToString(), shift["title"].ToString()));
                     }
                 }
             }
@@ -114,8 +114,7 @@ namespace ATM
                             foreach (string logFile in new List<string>(from time in logs orderby time select time))
                             {
 
-                                string s = File.ReadAllText(logFile);
-                                Reply reply = MainForm.QueryServer(s);
+                                Reply reply = MainForm.QueryServer(File.ReadAllText(logFile));
                                 if (reply.Empty)
                                 {
                                     return;

@@ -27,20 +27,20 @@ namespace ATM.OtherForm
         {
             try
             {
-                var replyData = MainForm.GetGiftLog(10);
-                if (replyData.success)
+                var reply = MainForm.GetGiftLog(10);
+                if (reply.success)
                 {
                     LogDataView.Rows.Clear();
-                    foreach (Newtonsoft.Json.Linq.JObject w in (Newtonsoft.Json.Linq.JArray)replyData.data["winners"])
+                    foreach (Newtonsoft.Json.Linq.JObject winner in (Newtonsoft.Json.Linq.JArray)reply.data["winners"])
                     {
                         try
                         {
-                            var cs = w?["card_serno"].ToString() ?? "";
-                            if (cs.Length == 16)
+                            var card = winner?["card_serno"].ToString() ?? "";
+                            if (card.Length == 16)
                             {
-                                cs = cs.TrimStart('0');
+                                card = card.TrimStart('0');
                             }
-                            LogDataView.Rows.Add(cs, w?["serial_number"].ToString(), w?["gift_number"].ToString(), w?["gift_title"].ToString(), (w?["confirm_at"] ?? w?["created_at"]).ToString());
+                            LogDataView.Rows.Add(card, winner?["serial_number"].ToString(), winner?["gift_number"].ToString(), winner?["gift_title"].ToString(), (winner?["confirm_at"] ?? winner?["created_at"]).ToString());
                         }
                         catch
                         {

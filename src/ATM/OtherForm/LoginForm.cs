@@ -106,7 +106,7 @@ namespace ATM.OtherForm
             {
                 List<Staff> staffList = MainForm.QueryStaffList();
                 dynamic data = new JObject();
-                data.action = "011";
+                data.action = ServerAction.StaffLogin;
                 data.data = new JObject();
                 data.data.login_by = "1";
                 data.data.account = User;
@@ -154,7 +154,7 @@ namespace ATM.OtherForm
             {
                 Card = card;
                 dynamic data = new JObject();
-                data.action = "011";
+                data.action = ServerAction.StaffLogin;
                 data.data = new JObject();
                 data.data.login_by = "2";
                 data.data.card_type = "1";

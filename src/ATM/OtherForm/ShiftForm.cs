@@ -78,21 +78,21 @@ namespace ATM.OtherForm
         {
             try
             {
-                string lastShifID;
+                string lastShiftID;
                 try
                 {
                     string shiftJson = System.IO.File.ReadAllText(MainForm.ShiftListTxt);
                     JObject obj = JObject.Parse(shiftJson);
-                    JArray shift = (JArray)obj["shifts"]["data"];
-                    lastShifID = (shift[shift.Count - 1]["id"]).ToString();
+                    JArray shifts = (JArray)obj["shifts"]["data"];
+                    lastShiftID = (shifts[shifts.Count - 1]["id"]).ToString();
                 }
                 catch (Exception ex)
                 {
                     CatchException(ex, System.Reflection.MethodInfo.GetCurrentMethod());
-                    lastShifID = "3";
+                    lastShiftID = "3";
                 }
 
-                bool isLastShift = (MainForm.Shift.ID == lastShifID.ToString());
+                bool isLastShift = (MainForm.Shift.ID == lastShiftID);
                 if (isLastShift && AtmDialog.YesNo(this.MultiLanguage.GetMessageDefault(28, MessageType.M)) == DialogResult.No)
                 {
                     return;
@@ -127,18 +127,15 @@ namespace ATM.OtherForm
                     {
                         if (MainForm.TokenLevel > 0)
                         {
-                            string txt = MainForm.SettingForm.btnEmptyToken.Text;
-                            message += "- " +txt + "\r\n";
+                            message += "- " + MainForm.SettingForm.btnEmptyToken.Text + "\r\n";
                         }
                         if (MainForm.BillLevel > 0)
                         {
-                            string txt = MainForm.SettingForm.btnEmptyBill.Text;
-                            message += "- " +txt + "\r\n";
+                            message += "- " + MainForm.SettingForm.btnEmptyBill.Text + "\r\n";
                         }
                         if (MainForm.CoinLevel > 0)
                         {
-                            string txt = MainForm.SettingForm.btnEmptyCoin.Text;
-                            message += "- " +txt + "\r\n\r\n";
+                            message += "- " + MainForm.SettingForm.btnEmptyCoin.Text + "\r\n\r\n";
                         }
                     }
                     if (message.Length > 0)

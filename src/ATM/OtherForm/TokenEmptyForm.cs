@@ -54,8 +54,7 @@ namespace ATM.OtherForm
             {
                 if (AtmDialog.YesNo(this.MultiLanguage.GetMessageDefault(31, MessageType.M)) == DialogResult.Yes)
                 {
-                    uint total = MainForm.TokenLevel.Value;
-                    MainForm.Emptying = new Token.Sending(total);
+                    MainForm.Emptying = new Token.Sending(MainForm.TokenLevel.Value);
                     MainForm.SendToken(0, TokenFor.EMPTYING);
                     ButtonsEnabled(false);
                 }
@@ -169,17 +168,17 @@ namespace ATM.OtherForm
         /// <summary>
         /// 設定按鈕的啟用或顯示
         /// </summary>
-        /// <param name="setting"></param>
-        private void ButtonsEnabled(bool setting)
+        /// <param name="enabled"></param>
+        private void ButtonsEnabled(bool enabled)
         {
             try
             {
                 btnBack.Enabled = false; // 離開功能
                 btnEmpty.Enabled = false; // 清空
-                btnRetry.Enabled = setting; // 重試
-                btnOK.Enabled = setting; // 確定
-                panelButtons.Visible = setting;
-                pictureLoading.Visible = !setting;
+                btnRetry.Enabled = enabled; // 重試
+                btnOK.Enabled = enabled; // 確定
+                panelButtons.Visible = enabled;
+                pictureLoading.Visible = !enabled;
             }
             catch (Exception ex)
             {

@@ -96,10 +96,10 @@ namespace ATM.OtherForm
                     SelectOrder(Selected.Index);
                     //顯示"彩票不足" 
                     TokenDataView.AutoResizeColumns();//調整儲存格寬度以符合內容
-                    var ErrorCode = MCU.ErrorCode.OutOfToken;
-                    if (MainForm.ErrorIO.HasFlag(ErrorCode))
+                    var errorCode = MCU.ErrorCode.OutOfToken;
+                    if (MainForm.ErrorIO.HasFlag(errorCode))
                     {
-                        AtmDialog.Show(MainForm.MessageOf[ErrorCode], MessageBoxButtons.OK);
+                        AtmDialog.Show(MainForm.MessageOf[errorCode], MessageBoxButtons.OK);
                     }
                 });
             }
@@ -119,9 +119,9 @@ namespace ATM.OtherForm
                 TokenDataView.ColumnHeadersDefaultCellStyle.Font = new System.Drawing.Font("微軟正黑體", 16F);
                 TokenDataView.ClearSelection();//進入畫面清除指標資料
                 //讓每一欄都不能排序
-                foreach (var column in TokenDataView.Columns)
+                foreach (DataGridViewColumn column in TokenDataView.Columns)
                 {
-                    ((DataGridViewColumn)column).SortMode = DataGridViewColumnSortMode.NotSortable;
+                    column.SortMode = DataGridViewColumnSortMode.NotSortable;
                 }
             }
             catch (Exception ex)
@@ -137,23 +137,23 @@ namespace ATM.OtherForm
             {
                 List<string> files = new List<string>();
                 ////取回尚未發送的訂單(系統幫玩家)
-                var forder = MainForm.Exchange.OrderLog.GetFolderOfToday();
-                if (Directory.Exists(forder)) files.AddRange(Directory.GetFiles(forder));
+                var folder = MainForm.Exchange.OrderLog.GetFolderOfToday();
+                if (Directory.Exists(folder)) files.AddRange(Directory.GetFiles(folder));
                 ////取回尚未發送的錯誤(系統幫玩家)
-                forder = MainForm.Exchange.ErrorLog.GetFolderOfToday();
-                if (Directory.Exists(forder)) files.AddRange(Directory.GetFiles(forder));
+                folder = MainForm.Exchange.ErrorLog.GetFolderOfToday();
+                if (Directory.Exists(folder)) files.AddRange(Directory.GetFiles(folder));
                 ////取回尚未發送的無效領獎(系統不管玩家)
-                forder = MainForm.Exchange.InvalidLog.GetFolderOfToday();
-                if (Directory.Exists(forder)) files.AddRange(Directory.GetFiles(forder));
+                folder = MainForm.Exchange.InvalidLog.GetFolderOfToday();
+                if (Directory.Exists(folder)) files.AddRange(Directory.GetFiles(folder));
                 ////取回尚未發送的彩票單(系統幫玩家)
-                forder = Gift.TokenUnsentLog.GetFolderOfToday();
-                if (Directory.Exists(forder)) files.AddRange(Directory.GetFiles(forder));
+                folder = Gift.TokenUnsentLog.GetFolderOfToday();
+                if (Directory.Exists(folder)) files.AddRange(Directory.GetFiles(folder));
                 //依時間排序
                 files = files.OrderByDescending(x => Path.GetFileName(x)).ToList();
                 TokenDataView.Rows.Clear();
                 /* 給他看的訊息 */
-                var resetmessage = this.MultiLanguage.GetMessageDefault(82, MessageType.M);//遊戲重置
-                var preissueMessage = this.MultiLanguage.GetMessageDefault(83, MessageType.M);//補點數
+                var resetMessage = this.MultiLanguage.GetMessageDefault(82, MessageType.M);//遊戲重置
+                var reissueMessage = this.MultiLanguage.GetMessageDefault(83, MessageType.M);//補點數
                 var payMessage = this.MultiLanguage.GetMessageDefault(84, MessageType.M);//投幣
                 var pickupMessage = this.MultiLanguage.GetMessageDefault(85, MessageType.M);//領獎
                 var giftMessage = this.MultiLanguage.GetMessageDefault(86, MessageType.M);//贈品
@@ -161,8 +161,8 @@ namespace ATM.OtherForm
                 var extendErrorMessage = this.MultiLanguage.GetMessageDefault(88, MessageType.M);//解析錯誤
                 foreach (var order in files)
                 {
-                    var datarow = TokenDataView.Rows.Add();
-                    var row = TokenDataView.Rows[datarow];
+                    var rowIndex = TokenDataView.Rows.Add();
+                    var row = TokenDataView.Rows[rowIndex];
                     row.Cells[(int)Column.Path].Value = order;
                     try
                     {
@@ -174,19 +174,19 @@ namespace ATM.OtherForm
                         if (obj.ContainsKey("cash"))//投幣期間訂單
                         {
                             Order content_detail = Order.Parse(content);
-                            var imessage = resetmessage;
+                            var message = resetMessage;
                             if (card.Length > 0)
                             {
                                 if (content_detail.cash == 0)
-                                    imessage = preissueMessage;
+                                    message = reissueMessage;
                                 else
-                                    imessage = payMessage;
+                                    message = payMessage;
                             }
                             else
                             {
                                 row.Cells[(int)Column.Games].Value = GamesToPlay(order);
                             }
-                            row.Cells[(int)Column.Action].Value = imessage;
+                            row.Cells[(int)Column.Action].Value = message;
                             row.Cells[(int)Column.Cash].Value = content_detail.cash;
                             row.Cells[(int)Column.SerialNumber].Value = card;
                             row.Cells[(int)Column.Token].Value = content_detail.token;
@@ -243,8 +243,8 @@ namespace ATM.OtherForm
                 var games = GamesToPlay(Selected.Order);
                 if (MainForm.TokenLevel < needtokens)
                 {
-                    var doc = MainForm.SettingForm.dataGridViewOriginal.Columns["TokenLevel"].HeaderText;
-                    AtmDialog.Show(this.MultiLanguage.GetMessageDefault(42, MessageType.M, doc), MessageBoxButtons.OK);
+                    var tokenLevelTitle = MainForm.SettingForm.dataGridViewOriginal.Columns["TokenLevel"].HeaderText;
+                    AtmDialog.Show(this.MultiLanguage.GetMessageDefault(42, MessageType.M, tokenLevelTitle), MessageBoxButtons.OK);
                     return;
                 }
                 if (games > 0)
@@ -364,18 +364,18 @@ namespace ATM.OtherForm
                 var obj = JObject.Parse(content);
                 if (obj.ContainsKey("game"))
                 {
-                    var parser = Order.Parse(content);
-                    if (parser.game <= 0)
+                    var order = Order.Parse(content);
+                    if (order.game <= 0)
                         return 0;
-                    if (parser.card_serno.Length > 0)
+                    if (order.card_serno.Length > 0)
                         return games;
                     //把遊戲做完，很多次
-                    List<string> files = new List<string>(Directory.GetFiles(Gift.Log.GetFolderOf(DateTime.Parse(parser.account_day))));
+                    List<string> files = new List<string>(Directory.GetFiles(Gift.Log.GetFolderOf(DateTime.Parse(order.account_day))));
                     var orders = files.FindAll(x =>
                     {
-                        return JObject.Parse(File.ReadAllText(x))["sale_number"].ToString() == parser.sale_number;
+                        return JObject.Parse(File.ReadAllText(x))["sale_number"].ToString() == order.sale_number;
                     });
-                    games = parser.game - orders.Count;
+                    games = order.game - orders.Count;
                 }
             }
             catch (Exception ex)

@@ -35,7 +35,7 @@ namespace Miteren
 			public new Data data { get; set; }
 		}
 
-		public override string action { get; set; } = "1111";
+		public override string action { get; set; } = Actions.CheckParts;
 		public Data data { get; set; }
 		Dictionary<PartType, string> SerialNumberOf { get; set; } = new Dictionary<PartType, string>()
 		{
@@ -141,10 +141,10 @@ namespace Miteren
 		{
 			try
 			{
-				PartReply preply = JsonConvert.DeserializeObject<PartReply>(reply.ToString(false));
-				if (!preply.success) return;
+				PartReply partReply = JsonConvert.DeserializeObject<PartReply>(reply.ToString(false));
+				if (!partReply.success) return;
 
-				var parts = preply.data.parts;
+				var parts = partReply.data.parts;
 				foreach (PartType type in Enum.GetValues(typeof(PartType)))
 				{
 					var part = parts.Find(x => x.type == type);

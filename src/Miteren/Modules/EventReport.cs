@@ -11,7 +11,7 @@ namespace Miteren
 			public List<Monitor.Event> device_events { get; set; }
 			public string client_uuid { get; set; } = "";
 		}
-		public override string action { get; set; } = "1114";
+		public override string action { get; set; } = Actions.EventReport;
 		public Data data { get; set; }
 		public EventReport(List<Monitor.Event> events)
 		{

@@ -7,7 +7,7 @@ namespace Miteren
 {
 	public class GetIP : API
 	{
-		public override string action { get; set; } = "0008";
+		public override string action { get; set; } = Actions.GetIP;
 		public string uuid { get; set; }
 		public GetIP()
 		{
