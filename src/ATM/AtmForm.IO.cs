@@ -269,7 +269,7 @@ namespace ATM
                     case API109: // Bill VER
                         Version.BILL_ACCEPTOR = reply.data["firmware"];
                         if (IO.Product == ProductType.ATM2_0)
-                            SettingForm.ReflashUI();
+                            SettingForm.RefreshUI();
                         break;
 
 

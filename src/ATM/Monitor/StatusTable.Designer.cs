@@ -100,7 +100,7 @@ namespace ATM.Monitor
 
         }
 
-        public void ReflashTable(StatusMonitor monitor, Alarm alarmChanged = null)
+        public void RefreshTable(StatusMonitor monitor, Alarm alarmChanged = null)
         {
             try
             {

@@ -40,7 +40,7 @@ namespace ATM.OtherForm
                 btnCloseATM.Hide();
                 btnRestartATM.Hide();
                 btnShutDown.Hide();
-                VisibleChanged += (s, e) => { if (Visible) ReflashUI(); };
+                VisibleChanged += (s, e) => { if (Visible) RefreshUI(); };
             }
             catch (Exception ex)
             {
@@ -67,7 +67,7 @@ namespace ATM.OtherForm
             return control;
         }
 
-        public virtual void ReflashUI()
+        public virtual void RefreshUI()
         {
             try
             {

@@ -29,7 +29,7 @@ namespace ATM.OtherForm
                 btnCloseATM.Show();
                 btnRestartATM.Show();
 
-                MainForm.Monitor.OnAlarmChanged += new Monitor.StatusMonitor.AlarmChanged(ReflashStatusTable);
+                MainForm.Monitor.OnAlarmChanged += new Monitor.StatusMonitor.AlarmChanged(RefreshStatusTable);
 
                 btnNextShift.Visible = MainForm.MultipleShifts;
                 btnExecuteEOD.Visible = !MainForm.MultipleShifts;
@@ -41,7 +41,7 @@ namespace ATM.OtherForm
             }
         }
 
-        public override void ReflashUI()
+        public override void RefreshUI()
         {
             try
             {
@@ -60,7 +60,7 @@ namespace ATM.OtherForm
                     }
                     PromoUI();
 
-                    ReflashStatusTable(MainForm.Monitor);
+                    RefreshStatusTable(MainForm.Monitor);
 
                     btnEmptyBill.Enabled = MainForm.BillLevel > 0;
                     btnEmptyCoin.Enabled = MainForm.CoinLevel > 0;
@@ -69,7 +69,7 @@ namespace ATM.OtherForm
 
                     labelAccountDay.Text = MainForm.AccountDay.ToString(Global.DateDisplayFormat);
 
-                    base.ReflashUI();
+                    base.RefreshUI();
                 };
 
                 InvokeIfRequired(action);
@@ -115,7 +115,7 @@ namespace ATM.OtherForm
             }).Invoke();
         }
 
-        public void ReflashStatusTable(StatusMonitor monitor, Alarm alarmChanged = null)
+        public void RefreshStatusTable(StatusMonitor monitor, Alarm alarmChanged = null)
         {
             // Update original grid
             new Action(() =>
@@ -312,7 +312,7 @@ namespace ATM.OtherForm
                 if (CheckPromoIncoming()) return;
 
                 Open(new ShiftForm(MainForm), sender);
-                ReflashUI();
+                RefreshUI();
             }
             catch (Exception ex) { CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod()); }
         }
@@ -333,7 +333,7 @@ namespace ATM.OtherForm
                     if (wasFull)
                         MainForm.StartService();
 
-                    ReflashUI();
+                    RefreshUI();
                 }
             }
             catch (Exception ex) { CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod()); }
@@ -355,7 +355,7 @@ namespace ATM.OtherForm
                     if (wasFull)
                         MainForm.StartService();
 
-                    ReflashUI();
+                    RefreshUI();
                 }
             }
             catch (Exception ex) { CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod()); }
@@ -379,7 +379,7 @@ namespace ATM.OtherForm
                 MainForm.OutOfService = true;
                 MainForm.CallOutOfService();
 
-                ReflashUI();
+                RefreshUI();
             }
             catch (Exception ex) { CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod()); }
         }
@@ -399,7 +399,7 @@ namespace ATM.OtherForm
 
                 MainForm.OutOfService = false;
                 MainForm.StartService();
-                ReflashUI();
+                RefreshUI();
 
                 DataGridViewCell cell = dataGridViewVertical.Rows[0].Cells[1];
                 Blink(cell, Color.Red, Color.White);
