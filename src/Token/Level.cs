@@ -283,7 +283,7 @@ namespace Token
                     this.Message = "NORMAL";
                 }
                 this.Message = this.Message.Replace(string.Format("{0} ", Device), "");
-                this.ReflashUI();
+                this.RefreshUI();
                 return this.OK;
             }
             catch (System.Exception ex)
@@ -293,7 +293,7 @@ namespace Token
             return this.OK;
         }
 
-        public void ReflashUI()
+        public void RefreshUI()
         {
             try
             {

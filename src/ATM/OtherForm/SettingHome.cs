@@ -50,13 +50,13 @@ namespace ATM.OtherForm
                     if (!HasDialog)
                     {
                         MainForm.TokenLevel.ControlUI = labelTokenLevel;
-                        MainForm.TokenLevel.ReflashUI();
+                        MainForm.TokenLevel.RefreshUI();
 
                         MainForm.BillLevel.ControlUI = labelBillLevel;
-                        MainForm.BillLevel.ReflashUI();
+                        MainForm.BillLevel.RefreshUI();
 
                         MainForm.CoinLevel.ControlUI = labelCoinLevel;
-                        MainForm.CoinLevel.ReflashUI();
+                        MainForm.CoinLevel.RefreshUI();
                     }
                     PromoUI();
 
@@ -267,7 +267,7 @@ namespace ATM.OtherForm
                 form.ShowDialog();
 
                 MainForm.TokenLevel.ControlUI = labelTokenLevel;
-                MainForm.TokenLevel.ReflashUI();
+                MainForm.TokenLevel.RefreshUI();
                 TopMost = true;
 
                 TypeOfDialog = null;

@@ -23,7 +23,7 @@ namespace ATM.OtherForm
                 Add(new Button(), "OK", 480, 175, 150, 50).Click += btnOK_Click;
                 Add(new VirtualKeyboard { Target = txtToken }, null, 40, 240, 640, 300);
                 MainForm.TokenLevel.ControlUI = labelTokenLevel;
-                MainForm.TokenLevel.ReflashUI();
+                MainForm.TokenLevel.RefreshUI();
             }
             catch (Exception ex)
             {
