@@ -240,7 +240,7 @@ namespace ATM
             }
         }
 
-        private int Width(string text)
+        private int Big5Width(string text)
         {
             var width = text.Length;
             try

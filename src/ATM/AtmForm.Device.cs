@@ -27,13 +27,13 @@ namespace ATM {
             try {
                 int len_left = 0;
                 if (left.Count > 0)
-                    len_left = left.Max(x => Width(x));
+                    len_left = left.Max(x => Big5Width(x));
                 int len_center = 0;
                 if (center.Count > 0)
-                    len_center = center.Max(x => Width(x));
+                    len_center = center.Max(x => Big5Width(x));
                 int len_right = 0;
                 if (right.Count > 0)
-                    len_right = right.Max(x => Width(x));
+                    len_right = right.Max(x => Big5Width(x));
                 int rows = Math.Max(left.Count, center.Count);
                 rows = Math.Max(rows, right.Count);
                 List<string> _result = new List<string>();
@@ -65,7 +65,7 @@ namespace ATM {
 
         #region Issue
         public api.MCU.ErrorCode ErrorIO { get; set; }
-        public api.MCU.ErrorCode OccuredIO { get; set; }
+        public api.MCU.ErrorCode OccurredIO { get; set; }
         #endregion
         #region peripheral
         public WinPosPrinter Printer { get; protected set; }
@@ -250,10 +250,10 @@ namespace ATM {
                     IO.disable();
                     IO.Port.Close();
                 }
-                string protocal = Config.IOBoard.UcaProtocal.Value;
-                var vender = (api.UCA.Vender)Enum.Parse(typeof(api.UCA.Vender), protocal);
+                string protocol = Config.IOBoard.UcaProtocol.Value;
+                var vendor = (api.UCA.Vender)Enum.Parse(typeof(api.UCA.Vender), protocol);
                 List<api.Device> deviceList = new List<api.Device>() {
-                    new api.UCA(GetCurrency(), vender),                    
+                    new api.UCA(GetCurrency(), vendor),                    
                     new api.L70(GetCurrency()),
                     new api.TW131(),
                     new api.Hopper(),

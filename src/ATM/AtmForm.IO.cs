@@ -69,17 +69,17 @@ namespace ATM
                     case API098: // Monitoring
                         ErrorIO = Global.ToEnum<MCU.ErrorCode>(reply.data["error_code"]);
 
-                        var ok1 = new System.Collections.Generic.List<MCU.ErrorCode>() { MCU.ErrorCode.Cashbox_Badge, MCU.ErrorCode.IOPower_Off };
-                        var ok2 = new System.Collections.Generic.List<MCU.ErrorCode>() { MCU.ErrorCode.Door_Eject, MCU.ErrorCode.Door_Drop };
+                        var ioErrors = new System.Collections.Generic.List<MCU.ErrorCode>() { MCU.ErrorCode.Cashbox_Badge, MCU.ErrorCode.IOPower_Off };
+                        var doorErrors = new System.Collections.Generic.List<MCU.ErrorCode>() { MCU.ErrorCode.Door_Eject, MCU.ErrorCode.Door_Drop };
 
                         string message = "";
                         string message_sleep = "";
 
-                        foreach (var error in ok1)
+                        foreach (var error in ioErrors)
                             if (ErrorIO.HasFlag(error))
                                 message += MessageOf[error] + "\r\n";
 
-                        foreach (var error in ok2)
+                        foreach (var error in doorErrors)
                             if (ErrorIO.HasFlag(error))
                                 message_sleep += MessageOf[error] + "\r\n";
                             else
@@ -105,8 +105,8 @@ namespace ATM
                         if (ErrorIO.HasFlag(MCU.ErrorCode.Printer_504b))
                             IO.TokenOUT.CheckLeak();
 
-                        var now = (OccuredIO ^ ErrorIO) & ~OccuredIO;
-                        OccuredIO |= ErrorIO;
+                        var now = (OccurredIO ^ ErrorIO) & ~OccurredIO;
+                        OccurredIO |= ErrorIO;
                         foreach (MCU.ErrorCode e in Enum.GetValues(typeof(MCU.ErrorCode)))
                         {
                             if (now.HasFlag(e))
@@ -120,10 +120,10 @@ namespace ATM
                         foreach (Monitor.Alarm alarm in ComponentOf.Keys)
                         {
                             var flag = ComponentOf[alarm];
-                            var deflag = flag.ToString().ToLower();
-                            var on_off = bool.Parse(reply.data[deflag]);
+                            var flagName = flag.ToString().ToLower();
+                            var on_off = bool.Parse(reply.data[flagName]);
 
-                            if (deflag.Contains("door"))
+                            if (flagName.Contains("door"))
                                 alarm.Trigger(on_off, on_off ? "OPENED" : "CLOSED");
                             else
                                 alarm.Trigger(on_off, on_off ? "ON" : "OFF");
@@ -154,13 +154,13 @@ namespace ATM
                         IO.recycleAnyCoin();
                         Web.Idle = WebUI.IdleStatus.Recounting;
 
-                        bool _coin_u32_ok = uint.TryParse(reply.data["value"], out uint total_coin);
+                        bool coinParsed = uint.TryParse(reply.data["value"], out uint total_coin);
 
                         if (SettingForm.TypeOfDialog == typeof(EquipmentForm))
                             EquipmentForm.CoinReceived?.Invoke(total_coin);
                         else
                         {
-                            if (_coin_u32_ok)
+                            if (coinParsed)
                             {
                                 CashCount((int)(total_coin), "COINS");
                                 if (!Exchange.Rate.ContainsKey(total_coin))
@@ -320,7 +320,7 @@ namespace ATM
 
                     case API125: // Bill Emptied
                         uint emptied = uint.Parse(reply.data["token_out"]);
-                        uint printer_remain = uint.Parse(reply.data["token_out_remain"]);
+                        uint token_remain = uint.Parse(reply.data["token_out_remain"]);
 
                         if (CurrentSending?.Status == Token.Sending.Step.Doing)
                         {
@@ -328,7 +328,7 @@ namespace ATM
                             SendingComplete(emptied);
                             if (TokenType == TokenFor.EMPTYING)
                                 Monitor.TokenOUT.Trigger(false);
-                            else if (printer_remain > 0 && CurrentSending != Emptying)
+                            else if (token_remain > 0 && CurrentSending != Emptying)
                                 Monitor.TokenOUT.Trigger(true, "JAM");
                             else
                                 Monitor.TokenOUT.Trigger(false);

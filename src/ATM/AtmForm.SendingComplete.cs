@@ -190,8 +190,8 @@ namespace ATM
 				{
 					web.Idle = WebUI.IdleStatus.Recounting;
 				}
-				this.OccuredIO &= ~MCU.ErrorCode.HOPPER;
-				this.OccuredIO &= ~MCU.ErrorCode.HOPPER_BUSY;
+				this.OccurredIO &= ~MCU.ErrorCode.HOPPER;
+				this.OccurredIO &= ~MCU.ErrorCode.HOPPER_BUSY;
 			}
 			catch (Exception ex)
 			{

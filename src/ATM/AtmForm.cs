@@ -238,7 +238,7 @@ namespace ATM
 
                 CheckForm = new CheckForm();
                 CheckForm.Show();
-                AlginCenter(CheckForm);
+                AlignCenter(CheckForm);
                 InitialCheck = DeviceCheckProc(CheckForm);
 
   
@@ -349,7 +349,7 @@ namespace ATM
         /// <summary>
         /// 對齊視窗回到螢幕中央。
         /// </summary>
-        protected void AlginCenter(Control ctrl, int xOffset = 0, int yOffset = 0)
+        protected void AlignCenter(Control ctrl, int xOffset = 0, int yOffset = 0)
         {
             try
             {

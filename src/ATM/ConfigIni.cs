@@ -105,7 +105,7 @@ namespace ATM
                 IOBoard.LogDays.GetSet(30);
                 IOBoard.FetchLightSec.GetSet(15);
                 IOBoard.Currency.GetSet(io.api.Currency.TWD.ToString());
-                IOBoard.UcaProtocal.GetSet(io.api.UCA.Vender.Tranysis.ToString());
+                IOBoard.UcaProtocol.GetSet(io.api.UCA.Vender.Tranysis.ToString());
 
                 TokenIN.Enabled.GetSet(false);
                 CardReader.Enabled.GetSet(false);
@@ -186,7 +186,7 @@ namespace ATM
             public static Parameters<int> LogDays = new Parameters<int>(Section, "LogDays");
             public static Parameters<int> FetchLightSec = new Parameters<int>(Section, "FetchLightSec");
             public static Parameters<string> Currency = new Parameters<string>(Section, "Currency");
-            public static Parameters<string> UcaProtocal = new Parameters<string>(Section, "UcaProtocal");
+            public static Parameters<string> UcaProtocol = new Parameters<string>(Section, "UcaProtocal");
         }
         public static class TokenIN
         {

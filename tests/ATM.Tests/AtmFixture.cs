@@ -75,7 +75,7 @@ public class AtmFixture : IDisposable
             var check = new CheckForm();
             Set("CheckForm", check);
             check.Show();
-            Call("AlginCenter", check, 0, 0);
+            Call("AlignCenter", check, 0, 0);
             Atm.InitialCheck = Call<CheckResult>("DeviceCheckProc", check);
         });
         var staff = System.Threading.Tasks.Task.Run(() => serverDrops ? StaffAtStart() : null);
