@@ -78,7 +78,7 @@ namespace ATM
         /// <returns></returns>
         public bool ProductExchange(JObject webData)
         {
-            bool retSccess = false;
+            bool retSuccess = false;
             try
             {
                 dynamic webQuery = webData;
@@ -91,9 +91,9 @@ namespace ATM
                 switch (product.ToSale)
                 {
                     case OnSale.Token: cardCheck = rule.use_quantity > Card.Token; break;
-                    case OnSale.Point: cardCheck = rule.use_quantity > (long)Card.Point; break;
-                    case OnSale.Game: cardCheck = rule.use_quantity > (long)Card.Game; break;
-                    case OnSale.Lucky_Draw: cardCheck = rule.use_quantity > (long)Card.LuckyDraw; break;
+                    case OnSale.Point: cardCheck = rule.use_quantity > Card.Point; break;
+                    case OnSale.Game: cardCheck = rule.use_quantity > Card.Game; break;
+                    case OnSale.Lucky_Draw: cardCheck = rule.use_quantity > Card.LuckyDraw; break;
                     default: cardCheck = true; break;
                 }
 
@@ -115,7 +115,7 @@ namespace ATM
                     {
                         Card.Transaction.Number = retData.data.transaction_number;
                         Exchange.Add(rule, Card);
-                        retSccess = true;
+                        retSuccess = true;
                     }
                     else Web.ShowError(7, ShowButton.Cancel);
                 }
@@ -124,7 +124,7 @@ namespace ATM
             {
                 CatchException(ex, MethodBase.GetCurrentMethod(), webData);
             }
-            return retSccess;
+            return retSuccess;
         }
 
         /// <summary>
@@ -143,10 +143,10 @@ namespace ATM
                 int beforePoint = (int)result.before_amount;
                 int afterPoint = (int)result.after_amount;
 
-                bool pionttCheck = card.Point != beforePoint;
+                bool pointCheck = card.Point != beforePoint;
                 bool tokenCheck = token != afterPoint;
-                bool arthmetic = (beforePoint - afterPoint) != transfer;
-                if (pionttCheck | tokenCheck | arthmetic) CallAttendant(MultiLanguage.GetMessageDefault(66, MessageType.M));
+                bool arithmetic = (beforePoint - afterPoint) != transfer;
+                if (pointCheck | tokenCheck | arithmetic) CallAttendant(MultiLanguage.GetMessageDefault(66, MessageType.M));
             }
             catch (Exception ex)
             {

@@ -16,48 +16,48 @@ namespace ATM
 	{
 		public bool CashToCard(uint cash, MemberCard card)
 		{
-			bool flag = false;
+			bool success = false;
 			try
 			{
 				DeviceOnOff(WebUI.Page.Unknown);
-				dynamic jobject = new JObject();
-				jobject.action = "523";
-				dynamic jobject2 = Exchange.CurrentOrder.ToJObject();
-				jobject2.storage_type = 1;
-				jobject2.transaction_id = card.Transaction.ID;
-				jobject2.transaction_number = card.Transaction.Number;
-				jobject2.transaction_log_id = card.Transaction.LogID;
-				jobject2.payments = new JArray();
-				jobject2.payments.Add(new JObject());
-				jobject2.payments[0].payment_type_id = 1;
-				jobject2.payments[0].amount = cash;
-				jobject2.sale_total = cash;
-				jobject2.products = this.GetOrderProducts(jobject2);
-				jobject.data = jobject2;
-				dynamic obj = this.QueryServer(jobject);
-				flag = obj.success;
-				if (flag)
+				dynamic query = new JObject();
+				query.action = "523";
+				dynamic order = Exchange.CurrentOrder.ToJObject();
+				order.storage_type = 1;
+				order.transaction_id = card.Transaction.ID;
+				order.transaction_number = card.Transaction.Number;
+				order.transaction_log_id = card.Transaction.LogID;
+				order.payments = new JArray();
+				order.payments.Add(new JObject());
+				order.payments[0].payment_type_id = 1;
+				order.payments[0].amount = cash;
+				order.sale_total = cash;
+				order.products = this.GetOrderProducts(order);
+				query.data = order;
+				dynamic reply = this.QueryServer(query);
+				success = reply.success;
+				if (success)
 				{
 					if (Web.StorageType == WebUI.Storage.Cash)
                     {
-						obj.action = "513";
+						reply.action = "513";
 					}
-					card.Token = obj.data.token;
-					card.Point = obj.data.point;
-					card.LuckyDraw = obj.data.lucky_draw;
-					card.Game = obj.data.game;
-					card.Transaction.ID = obj.data.transaction_id;
-					card.Transaction.Number = obj.data.transaction_number;
-					card.Transaction.LogID = obj.data.transaction_log_id;
+					card.Token = reply.data.token;
+					card.Point = reply.data.point;
+					card.LuckyDraw = reply.data.lucky_draw;
+					card.Game = reply.data.game;
+					card.Transaction.ID = reply.data.transaction_id;
+					card.Transaction.Number = reply.data.transaction_number;
+					card.Transaction.LogID = reply.data.transaction_log_id;
 					Order currentOrder = Exchange.CurrentOrder;
-					currentOrder.sale_number = obj.data.sale_number;
+					currentOrder.sale_number = reply.data.sale_number;
 					Exchange.CurrentOrder = currentOrder;
 					if (Exchange.OrderQueue.Count == 0)
 					{
 						if (Card.Game == 0)
 						{
 							Web.Redirect(WebUI.Page.CardBlance);
-							Web.Send(obj.ToString());
+							Web.Send(reply.ToString());
 						}
 						else if (Card.Game > 0)
 						{
@@ -74,7 +74,7 @@ namespace ATM
 			{
 				CatchException(ex, MethodBase.GetCurrentMethod(), new object[] { cash });
 			}
-			return flag;
+			return success;
 		}
 	}
 }

@@ -27,10 +27,10 @@ namespace ATM
                         if (Card == NoCard)
                         {
                             var files = new List<string>(Directory.GetFiles(Token.Gift.UnsentLog.Folder));
-                            var romove = files.Find(x => JObject.Parse(File.ReadAllText(x))["sale_number"].ToString() == Exchange.CurrentOrder?.sale_number);
-                            if (romove != null)
+                            var unsentLog = files.Find(x => JObject.Parse(File.ReadAllText(x))["sale_number"].ToString() == Exchange.CurrentOrder?.sale_number);
+                            if (unsentLog != null)
                             {
-                                Gift.Load(romove);
+                                Gift.Load(unsentLog);
                                 res.action = "531";
                                 res.success = true;
                                 res.data = Gift.Data;
@@ -52,7 +52,7 @@ namespace ATM
                         }
                         data.data.raffle_id = Raffle.ID;
                         data.data.shift_id = Shift.ID;
-                        dynamic json = Card.CopyTo(data.data);
+                        Card.CopyTo(data.data);
                         res = QueryServer(data);
                         if (res?.success ?? false)
                         {
@@ -74,17 +74,17 @@ namespace ATM
                         break;
                     case RaffleType.ExtraToken:
                         {
-                            dynamic data9 = new JObject();
-                            data9.action = "531";
-                            data9.data = new JObject();
-                            data9.data.raffle_id = Raffle.ID;
-                            data9.data.shift_id = Shift.ID;
-                            data9.data.sale_number = "";
-                            data9.data.card_number = Card.Number;
-                            data9.data.card_serno = Card.SerialNumber;
-                            data9.data.last_code = Card.LastCode;
+                            dynamic request = new JObject();
+                            request.action = "531";
+                            request.data = new JObject();
+                            request.data.raffle_id = Raffle.ID;
+                            request.data.shift_id = Shift.ID;
+                            request.data.sale_number = "";
+                            request.data.card_number = Card.Number;
+                            request.data.card_serno = Card.SerialNumber;
+                            request.data.last_code = Card.LastCode;
 
-                            res = QueryServer(data9);
+                            res = QueryServer(request);
 
                             if (res?.success ?? false)
                             {

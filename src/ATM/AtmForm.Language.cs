@@ -27,10 +27,10 @@ namespace ATM
 
             try
             {
-                dynamic keywebval = new JObject();
-                keywebval.action = "016";
+                dynamic request = new JObject();
+                request.action = "016";
 
-                Reply response = QueryServer(keywebval);
+                Reply response = QueryServer(request);
                 query = BackUp(response.ToString(false), LanguageListTxt);
 
                 JArray list = query.data.languages;

@@ -29,10 +29,10 @@ namespace ATM
                 {
                     json.data.transaction_type = "logs";
                 }
-                var stask = QueryServer(json);
-                if (stask.success)
+                var reply = QueryServer(json);
+                if (reply.success)
                 {
-                    if (Card.Number != null && Card.Number.ToString() == stask.data.card_number.ToString())
+                    if (Card.Number != null && Card.Number.ToString() == reply.data.card_number.ToString())
                     {
                         card = Card;
                     }
@@ -42,24 +42,24 @@ namespace ATM
                     }
                     if (card.Transaction.Type == "point")
                     {
-                        PointToTokenCheck(card, stask.data.point, stask.data.result);
+                        PointToTokenCheck(card, reply.data.point, reply.data.result);
                     }
-                    card.Number = stask.data.card_number;
-                    card.SerialNumber = stask.data.card_serno;
-                    card.Token = stask.data.token;
-                    card.Point = stask.data.point;
-                    card.LuckyDraw = stask.data.lucky_draw;
-                    card.Game = stask.data.game;
-                    card.LastCode = stask.data.last_code;
-                    card.ScanLogID = stask.data.card_scan_log_id;
-                    card.Transaction.ID = stask.data.transaction_id;
-                    card.Transaction.Number = stask.data.transaction_number;
-                    card.Transaction.LogID = stask.data.transaction_log_id;
+                    card.Number = reply.data.card_number;
+                    card.SerialNumber = reply.data.card_serno;
+                    card.Token = reply.data.token;
+                    card.Point = reply.data.point;
+                    card.LuckyDraw = reply.data.lucky_draw;
+                    card.Game = reply.data.game;
+                    card.LastCode = reply.data.last_code;
+                    card.ScanLogID = reply.data.card_scan_log_id;
+                    card.Transaction.ID = reply.data.transaction_id;
+                    card.Transaction.Number = reply.data.transaction_number;
+                    card.Transaction.LogID = reply.data.transaction_log_id;
                 }
 
                 if (Web != null && toWeb)
                 {
-                    Web.Send(stask.ToString());
+                    Web.Send(reply.ToString());
                 }
             }
             catch (Exception exc)

@@ -24,14 +24,14 @@ namespace ATM
             {
                 if (CardBusy) return;
                 CardBusy = true;
-                int action = 0;
-                if (this.Web.HomeClick == WebUI.Button.TopUp || this.Web.HomeClick == WebUI.Button.PickUp || this.Web.HomeClick == WebUI.Button.GiveToken) action = 1;
+                int cardLock = 0;
+                if (this.Web.HomeClick == WebUI.Button.TopUp || this.Web.HomeClick == WebUI.Button.PickUp || this.Web.HomeClick == WebUI.Button.GiveToken) cardLock = 1;
                 dynamic msg = new JObject();
 
                 msg.action = "520";
                 msg.data = new JObject();
                 msg.data.card_type = card.CardType;
-                msg.data.card_lock = action;
+                msg.data.card_lock = cardLock;
                 msg.data.card_number = card.Number;
                 msg.data.card_serno = card.SerialNumber;
                 msg.data.last_code = card.LastCode;
