@@ -33,23 +33,23 @@ namespace ATM
 			dynamic result = new Reply();
 			try
 			{
-				string text = "";
+				string saleNumber = "";
 				if (Raffle.type == RaffleType.ExchangeGame && !Exchange.Game.isOver)
 				{
-					text = Exchange.CurrentOrder?.sale_number ?? "";
+					saleNumber = Exchange.CurrentOrder?.sale_number ?? "";
 				}
 				DateTime now = DateTime.Now;
 				dynamic data = this.Gift.Data;
 				data.account_day = AccountDay.ToString(Global.DateFormat);
 				data.shift_id = this.Shift.ID;
 				data.created_at = now.ToString(Global.TimeFormat);
-				data.sale_number = text;
+				data.sale_number = saleNumber;
 				data = this.Card.CopyTo(data);
 				data = this.Card.Transaction.CopyTo(data);
-				dynamic x = new JObject();
-				x.action = "532";
-				x.data = data;
-				result = this.QueryServer(x);
+				dynamic query = new JObject();
+				query.action = "532";
+				query.data = data;
+				result = this.QueryServer(query);
 				if (this.Card != this.NoCard)
 				{
 					this.Card.Transaction.Merge(result.data);
@@ -66,17 +66,17 @@ namespace ATM
 			}
 			catch (Exception ex)
 			{
-				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+				this.CatchException(ex, MethodInfo.GetCurrentMethod());
 			}
 			return result;
 		}
 
 		public Reply GetGiftLog(int amount)
 		{
-			Reply json = new Reply { action = "536" };
+			Reply reply = new Reply { action = "536" };
 			try
 			{
-				var x = new
+				var query = new
 				{
 					action = "536",
 					data = new
@@ -86,35 +86,35 @@ namespace ATM
 						order = new { column = "id", direction = "desc" }
 					}
 				};
-				json = this.QueryServer(JsonConvert.SerializeObject(x));
-				if (!json.success)
+				reply = this.QueryServer(JsonConvert.SerializeObject(query));
+				if (!reply.success)
 				{
-					JArray jarray = new JArray();
-					json.data.Add("winners", jarray);
-					foreach (string text in from y in Directory.GetDirectories(Token.Gift.Log.Folder)
+					JArray winners = new JArray();
+					reply.data.Add("winners", winners);
+					foreach (string year in from y in Directory.GetDirectories(Token.Gift.Log.Folder)
 					orderby y descending
 					select y)
 					{
-						foreach (string text2 in from d in Directory.GetDirectories(text)
+						foreach (string month in from d in Directory.GetDirectories(year)
 						orderby d descending
 						select d)
 						{
-							foreach (string path in from m in Directory.GetDirectories(text2)
+							foreach (string day in from m in Directory.GetDirectories(month)
 							orderby m descending
 							select m)
 							{
-								foreach (string path2 in from f in Directory.GetFiles(path)
+								foreach (string file in from f in Directory.GetFiles(day)
 								orderby f descending
 								select f)
 								{
 									try
 									{
-										JObject jobject = JObject.Parse(File.ReadAllText(path2));
-										jarray.Add(jobject);
-										if (jarray.Count >= amount)
+										JObject log = JObject.Parse(File.ReadAllText(file));
+										winners.Add(log);
+										if (winners.Count >= amount)
 										{
-											json.success = true;
-											return json;
+											reply.success = true;
+											return reply;
 										}
 									}
 									catch (Exception ex)
@@ -128,17 +128,17 @@ namespace ATM
 							}
 						}
 					}
-					json.success = true;
+					reply.success = true;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				this.CatchException(ex2, MethodInfo.GetCurrentMethod(), new object[]
+				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
 				{
 					amount
 				});
 			}
-			return json;
+			return reply;
 		}
 
 		public bool Paused
@@ -166,40 +166,40 @@ namespace ATM
 		/// <summary>
 		/// 完全鎖機、整台機器當機呼叫服務 (room live、彩登、調分、異常登出)
 		/// </summary>
-		public void CallAttendant(string message, WebUI.DialogStytle stytle = null)
+		public void CallAttendant(string message, WebUI.DialogStytle style = null)
 		{
 			try
 			{
 				this.DeviceOnOff(WebUI.Page.Unknown);
-				string title = MultiLanguage?.GetMessageDefault(13, MessageType.M, new object[0]);
+				string title = MultiLanguage?.GetMessageDefault(13, MessageType.M);
 				Pause pause = new Pause
 				{
 					Title = title,
 					Message = message,
-					Dialog = stytle
+					Dialog = style
 				};
 				if (!Pause.List.Exists((x) => x.Equals(pause)))
 				{
                     Pause.List.Add(pause);
                 }
-				Pause pause0 = Pause.List.First();
-				ShowDialogOf(pause0);
+				Pause first = Pause.List.First();
+				ShowDialogOf(first);
 
 				StackFrame[] callStack = new StackTrace().GetFrames();
-				string infomation = "Message:" + pause.Message + Environment.NewLine;
-				infomation += "Methods:";
+				string information = "Message:" + pause.Message + Environment.NewLine;
+				information += "Methods:";
 				foreach (StackFrame method in callStack)
 				{
-					infomation += Environment.NewLine + method.GetMethod().Name;
+					information += Environment.NewLine + method.GetMethod().Name;
 				}
-				Log.Write(infomation, "CallAttendant");
+				Log.Write(information, "CallAttendant");
 			}
 			catch (Exception ex)
 			{
 				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
 				{
 					message,
-					stytle
+					style
 				});
 			}
 		}
@@ -207,18 +207,18 @@ namespace ATM
 		/// <summary>
 		/// 擺機要影響畫面 只剩下interface (借分異常登出、短線超過限制時間)
 		/// </summary>
-		public void CallOutOfService(string message = "", WebUI.DialogStytle stytle = null)
+		public void CallOutOfService(string message = "", WebUI.DialogStytle style = null)
 		{
 			try
 			{
 				this.DeviceOnOff(WebUI.Page.Unknown);
-				string title = MultiLanguage.GetMessageDefault(41, MessageType.M, new object[0]);
+				string title = MultiLanguage.GetMessageDefault(41, MessageType.M);
 				Monitor.Service.Trigger(true, title);
 				Pause pause = new Pause
 				{
 					Title = title,
 					Message = message,
-					Dialog = stytle
+					Dialog = style
 				};
 				if (!Pause.List.Exists((x) => x.Equals(pause)))
 				{
@@ -227,20 +227,20 @@ namespace ATM
 				ShowDialogOf(pause);
 				
                 StackFrame[] callStack = new StackTrace().GetFrames();
-                string infomation = "Message:" + pause.Message + Environment.NewLine;
-                infomation += "Methods:";
+                string information = "Message:" + pause.Message + Environment.NewLine;
+                information += "Methods:";
                 foreach (StackFrame method in callStack)
                 {
-                    infomation += Environment.NewLine + method.GetMethod().Name;
+                    information += Environment.NewLine + method.GetMethod().Name;
                 }
-                Log.Write(infomation, "CallOutOfService");
+                Log.Write(information, "CallOutOfService");
             }
 			catch (Exception ex)
 			{
 				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
 				{
 					message,
-					stytle
+					style
 				});
 			}
 		}
@@ -251,14 +251,14 @@ namespace ATM
 			{
 				if(Web == null || Web.CurrentPage == WebUI.Page.Unknown)
 				{
-					Action Wait_Web = () =>
+					Action waitWeb = () =>
 					{
 						while(Web == null || Web.CurrentPage == WebUI.Page.Unknown)
 						{
 							Task.Delay(300).Wait();
 						}
 					};
-					this.WaitWeb = Global.RunOne(this.WaitWeb, Wait_Web);
+					this.WaitWeb = Global.RunOne(this.WaitWeb, waitWeb);
 				}
 				else
 				{
@@ -286,16 +286,16 @@ namespace ATM
 				Pause pause = Pause.List.Find((x) => x.Message == msg);
 				if (pause != null)
 				{
-					int num = Pause.List.IndexOf(pause);
+					int index = Pause.List.IndexOf(pause);
 					Pause.List.Remove(pause);
-					if (num == 0 && Pause.List.Count == 0)
+					if (index == 0 && Pause.List.Count == 0)
 					{
 						this.StartService();
 					}
 					if (Pause.List.Count > 0)
 					{
-						Pause pause2 = Pause.List.First<Pause>();
-						this.ShowDialogOf(pause2);
+						Pause next = Pause.List.First<Pause>();
+						this.ShowDialogOf(next);
 					}
 				}
 			}
@@ -319,8 +319,8 @@ namespace ATM
 				}
 				else
 				{
-					WebUI.Page arg = (this.Web != null) ? this.Web.CurrentPage : WebUI.Page.Unknown;
-					this.DeviceOnOff(arg);
+					WebUI.Page page = (this.Web != null) ? this.Web.CurrentPage : WebUI.Page.Unknown;
+					this.DeviceOnOff(page);
 					if (this.Web != null)
 					{
 						this.Web.CloseDialog();
@@ -330,7 +330,7 @@ namespace ATM
 			}
 			catch (Exception ex)
 			{
-				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+				this.CatchException(ex, MethodInfo.GetCurrentMethod());
 			}
 		}
 
@@ -395,15 +395,15 @@ namespace ATM
 			}
 			catch (Exception ex)
 			{
-				CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+				CatchException(ex, MethodInfo.GetCurrentMethod());
 			}
 		}
 
-		private void FullLevelAlert(string message, Token.Level ch)
+		private void FullLevelAlert(string message, Token.Level level)
 		{
 			try
 			{
-				switch (ch.Device)
+				switch (level.Device)
 				{
 					case DeviceID.Hopper:
 						this.Monitor.TokenIN.Trigger(true, "DISABLED DUE TO HOPPER FULL");
@@ -425,16 +425,16 @@ namespace ATM
 				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
 				{
 					message,
-					ch
+					level
 				});
 			}
 		}
 
-		private void LowLevelAlert(string message, Token.Level ch)
+		private void LowLevelAlert(string message, Token.Level level)
 		{
 			try
 			{
-				switch (ch.Device)
+				switch (level.Device)
 				{
 					case DeviceID.Hopper:
 						this.Monitor.TokenLevel.Trigger(true, message);
@@ -454,7 +454,7 @@ namespace ATM
 				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[]
 				{
 					message,
-					ch
+					level
 				});
 			}
 		}
@@ -474,23 +474,23 @@ namespace ATM
 				}
 				if (TokenLevel.Low)
 				{
-					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(69, MessageType.M, new object[0]).Trim(), "<br>");
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(69, MessageType.M).Trim(), "<br>");
 				}
 				if (BillLevel.Full)
 				{
-					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(70, MessageType.M, new object[0]).Trim(), "<br>");
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(70, MessageType.M).Trim(), "<br>");
 				}
 				if (BillLevel.Low)
 				{
-					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(71, MessageType.M, new object[0]).Trim(), "<br>");
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(71, MessageType.M).Trim(), "<br>");
 				}
 				if (CoinLevel.Full)
 				{
-					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(72, MessageType.M, new object[0]).Trim(), "<br>");
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(72, MessageType.M).Trim(), "<br>");
 				}
 				if (CoinLevel.Low)
 				{
-					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(73, MessageType.M, new object[0]).Trim(), "<br>");
+					text += string.Format("{0}{1}", this.MultiLanguage.GetMessageDefault(73, MessageType.M).Trim(), "<br>");
 				}
 				if (text.Length > 0 & callAttendant)
 				{
@@ -499,7 +499,7 @@ namespace ATM
 			}
 			catch (Exception ex)
 			{
-				this.CatchException(ex, MethodInfo.GetCurrentMethod(), new object[0]);
+				this.CatchException(ex, MethodInfo.GetCurrentMethod());
 			}
 		}
 		#endregion
