@@ -163,7 +163,7 @@ namespace ATM
 
 
                     }
-                    catch (Exception catchValue) { }
+                    catch (Exception ex) { }
                 }
 
 
@@ -257,7 +257,7 @@ namespace ATM
                         }
 
                     }
-                    catch (Exception catchValue) { }
+                    catch (Exception ex) { }
                 }
 
                 key = giftEmpty.Values.Select(x => x.NumberTitle).ToList();
@@ -307,7 +307,6 @@ namespace ATM
                 val = new List<string>();
                 foreach (dynamic tr in DataTokens)
                 {
-                    string user_name = tr.user_name;
                     Token.Setting.Set set = tr.set ?? Token.Setting.Set.None;
                     uint t = tr.in_token;
                     string CreatedAt = Global.DisplayTime(tr.created_at);
@@ -319,13 +318,13 @@ namespace ATM
                 }
 
                 lines = Align(key, ds, val);
-                List<string> tokenData1 = new List<string>();
-                tokenData1.Add(" ");
-                tokenData1.Add($"[{MultiLanguage.GetMessageDefault(151, MessageType.U)}]");
-                tokenData1.AddRange(lines);
-                if (tokenData1.Count < 3)
+                List<string> tokenIncreaseData = new List<string>();
+                tokenIncreaseData.Add(" ");
+                tokenIncreaseData.Add($"[{MultiLanguage.GetMessageDefault(151, MessageType.U)}]");
+                tokenIncreaseData.AddRange(lines);
+                if (tokenIncreaseData.Count < 3)
                 {
-                    tokenData1.Add(" " + MultiLanguage.GetMessageDefault(150, MessageType.U));
+                    tokenIncreaseData.Add(" " + MultiLanguage.GetMessageDefault(150, MessageType.U));
                 }
 
                 key = new List<string>();
@@ -333,7 +332,6 @@ namespace ATM
                 val = new List<string>();
                 foreach (dynamic tr in DataTokens)
                 {
-                    string user_name = tr.user_name;
                     Token.Setting.Set set = tr.set ?? Token.Setting.Set.None;
                     int t = tr.out_token;
                     string CreatedAt = Global.DisplayTime(tr.created_at);
@@ -350,18 +348,18 @@ namespace ATM
                 }
 
                 lines = Align(key, ds, val);
-                List<string> tokenData2 = new List<string>();
-                tokenData2.Add(" ");
-                tokenData2.Add($"[{MultiLanguage.GetMessageDefault(152, MessageType.U)}]");
-                tokenData2.AddRange(lines);
-                if (tokenData2.Count < 3)
+                List<string> tokenEmptyData = new List<string>();
+                tokenEmptyData.Add(" ");
+                tokenEmptyData.Add($"[{MultiLanguage.GetMessageDefault(152, MessageType.U)}]");
+                tokenEmptyData.AddRange(lines);
+                if (tokenEmptyData.Count < 3)
                 {
-                    tokenData2.Add(MultiLanguage.GetMessageDefault(150, MessageType.U));
+                    tokenEmptyData.Add(MultiLanguage.GetMessageDefault(150, MessageType.U));
                 }
 
                 File.AppendAllLines(PrintTxt, balancesData);
 
-                File.AppendAllLines(PrintTxt, tokenData1);
+                File.AppendAllLines(PrintTxt, tokenIncreaseData);
                 if (UseCardReader)
                 {
                     File.AppendAllLines(PrintTxt, cardHasOrders);
@@ -377,11 +375,11 @@ namespace ATM
 
                     File.AppendAllLines(PrintTxt, giftSoldData);
                 }
-                File.AppendAllLines(PrintTxt, tokenData2);
+                File.AppendAllLines(PrintTxt, tokenEmptyData);
             }
-            catch (Exception catchValue)
+            catch (Exception ex)
             {
-                CatchException(catchValue, MethodBase.GetCurrentMethod(), ini);
+                CatchException(ex, MethodBase.GetCurrentMethod(), ini);
             }
 
             return PrintTxt;

@@ -89,9 +89,9 @@ namespace ATM
 							case Pay.Cash:
 								{
 									uint Cash = this.Exchange.Cash;
-									int value = this.Exchange.Rate[Cash].Point;
-									int value2 = this.Exchange.Rate[Cash].LuckyDraw;
-									if (value > 0 || value2 > 0)
+									int point = this.Exchange.Rate[Cash].Point;
+									int luckyDraw = this.Exchange.Rate[Cash].LuckyDraw;
+									if (point > 0 || luckyDraw > 0)
 									{
 										if (!WinPosPrinter.Enabled)
 										{

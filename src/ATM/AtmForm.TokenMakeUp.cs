@@ -112,18 +112,18 @@ namespace ATM
         int PredictLevel { get; set; }
         public bool PredictLevelCheck(uint sent)
         {
-            bool r = false;
+            bool ok = false;
             try
             {
-                int lv  = checked((int)sent);
-                int lv1 = checked((int)TokenLevel.Value);
+                int count = checked((int)sent);
+                int level = checked((int)TokenLevel.Value);
                 if (PredictLevel == 0)
                 {
-                    PredictLevel = lv1 - lv;
+                    PredictLevel = level - count;
                 }
                 else
                 {
-                    PredictLevel -= lv;
+                    PredictLevel -= count;
                 }
                 if (PredictLevel < TokenLevel.Min)
                 {
@@ -131,11 +131,11 @@ namespace ATM
                 }
                 else
                 {
-                    r = true;
+                    ok = true;
                 }
             }
             catch (Exception ex) { DeviceOnOff(Unknown); CatchException(ex, MethodBase.GetCurrentMethod(), sent); }
-            return r;
+            return ok;
         }
         #endregion
         #region #TX200
@@ -221,9 +221,9 @@ namespace ATM
             {
                 if (query)
                 {
-                    dynamic d = new JObject();
-                    d.action = "043";
-                    reply = QueryServer(d);
+                    dynamic request = new JObject();
+                    request.action = "043";
+                    reply = QueryServer(request);
                     SaveMedia(reply);
                     BackUp(reply.ToString(false), MediaTxt);
                 }

@@ -35,23 +35,23 @@ namespace ATM {
                 Boolean isCash = (card.Token + this.TokenIN < MaxToken);
                 Boolean isToken = (!this.TokenLevel.Full);
 
-                ShowButton sb = ShowButton.Cancel;
+                ShowButton button = ShowButton.Cancel;
                 if(Web.CurrentPage == WebUI.Page.TokenToCard) {
-                    sb = ShowButton.OK;
+                    button = ShowButton.OK;
                 }
                 switch(Web.StorageType) {
                     case WebUI.Storage.Cash:
                         if(!isCash) {
-                            Web.ShowError(12, sb);
+                            Web.ShowError(12, button);
                         }
                         OK = isCash;
                         break;
                     case WebUI.Storage.Token:
                         if(!isCash) {
-                            Web.ShowError(12, sb);
+                            Web.ShowError(12, button);
                         }
                         if(!isToken) {
-                            Web.ShowError(13, sb);
+                            Web.ShowError(13, button);
                         }
                         OK = (isCash && isToken);
                         break;
@@ -91,13 +91,13 @@ namespace ATM {
 
                     JArray list = (JArray)MatchLanguage(reply.data, "Exchanges".ToLower());
                     foreach(JToken json in list) {
-                        Token.ProductRule pr = JsonConvert.DeserializeObject<Token.ProductRule>(json.ToString());
+                        Token.ProductRule rule = JsonConvert.DeserializeObject<Token.ProductRule>(json.ToString());
 
-                        int id = pr.id;
+                        int id = rule.id;
                         if(Exchange.RuleOf.ContainsKey(id)) {
-                            Exchange.RuleOf[id] = pr;
+                            Exchange.RuleOf[id] = rule;
                         } else {
-                            Exchange.RuleOf.Add(id, pr);
+                            Exchange.RuleOf.Add(id, rule);
                         }
                     }
                 }
@@ -302,7 +302,7 @@ namespace ATM {
                     Web.Idle = WebUI.IdleStatus.Stop;
                 }
                 LedTTL = FetchLightSec;
-                if((object)CurrentSending != (object)Emptying) {
+                if(CurrentSending != Emptying) {
                     CurrentSending.Sent = sent;
                 } else {
                     Emptying.Sent = Emptying.Sent;

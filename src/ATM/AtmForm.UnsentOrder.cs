@@ -59,46 +59,46 @@ namespace ATM
 
 		public JArray GetOrderProducts(JObject jOrder)
 		{
-			JArray jarray = new JArray();
+			JArray products = new JArray();
 			try
 			{
 				Order order = Order.Parse(jOrder.ToString());
-				uint num = order.cash;
-				int num2 = this.ProductList.Find((Product x) => x.ToSale == OnSale.Point)?.Price ?? 0;
+				uint total = order.cash;
+				int pointPrice = this.ProductList.Find((Product x) => x.ToSale == OnSale.Point)?.Price ?? 0;
 				foreach (Payment payment in order.payments.FindAll((Payment x) => x.payment_type_id == Pay.Point))
 				{
-					num += Convert.ToUInt32(payment.amount * num2);
+					total += Convert.ToUInt32(payment.amount * pointPrice);
 				}
-				Dictionary<OnSale, uint> dictionary = new Dictionary<OnSale, uint>();
-				dictionary[OnSale.Token] = num;
-				dictionary[OnSale.Point] = 0U;
-				dictionary[OnSale.Game] = 0U;
-				dictionary[OnSale.Lucky_Draw] = 0U;
-				using (Dictionary<OnSale, uint>.KeyCollection.Enumerator enumerator = dictionary.Keys.GetEnumerator())
+				Dictionary<OnSale, uint> priceOf = new Dictionary<OnSale, uint>();
+				priceOf[OnSale.Token] = total;
+				priceOf[OnSale.Point] = 0U;
+				priceOf[OnSale.Game] = 0U;
+				priceOf[OnSale.Lucky_Draw] = 0U;
+				using (Dictionary<OnSale, uint>.KeyCollection.Enumerator enumerator = priceOf.Keys.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						OnSale key = enumerator.Current;
-						string text = key.ToString().ToLower();
-						if (jOrder.ContainsKey(text))
+						string name = key.ToString().ToLower();
+						if (jOrder.ContainsKey(name))
 						{
-							int num3 = Convert.ToInt32(jOrder[text]);
-							if (num3 > 0)
+							int quantity = Convert.ToInt32(jOrder[name]);
+							if (quantity > 0)
 							{
 								Product product = this.ProductList.Find((Product x) => x.ToSale == key);
 								if (product != null)
 								{
-									dynamic dynamic = new JObject();
-									dynamic.type = product.Type;
-									dynamic.id = product.ID;
-									dynamic.product_name = product.Title;
-									dynamic.price = dictionary[key];
-									dynamic.quantity = num3;
-									dynamic.sub_total = dictionary[key];
-									dynamic.sale_price = dictionary[key];
-									dynamic.discount_off = 0;
-									dynamic.discount = 0;
-									jarray.Add(dynamic);
+									dynamic item = new JObject();
+									item.type = product.Type;
+									item.id = product.ID;
+									item.product_name = product.Title;
+									item.price = priceOf[key];
+									item.quantity = quantity;
+									item.sub_total = priceOf[key];
+									item.sale_price = priceOf[key];
+									item.discount_off = 0;
+									item.discount = 0;
+									products.Add(item);
 								}
 							}
 						}
@@ -112,7 +112,7 @@ namespace ATM
 					jOrder
 				});
 			}
-			return jarray;
+			return products;
 		}
 
 		public bool CheckUnsentOrder()
@@ -163,7 +163,7 @@ namespace ATM
 				}
 				else
 				{
-					string messageDefault = this.MultiLanguage.GetMessageDefault(46, MessageType.M, new object[]
+					string message = this.MultiLanguage.GetMessageDefault(46, MessageType.M, new object[]
 					{
 						this.SettingForm.btnTokenJam.Text
 					});
@@ -171,19 +171,19 @@ namespace ATM
 					{
 						if (!(this.SettingForm.TypeOfDialog == typeof(OtherForm.TokenMakeupForm)))
 						{
-							AtmDialog.Show(messageDefault, MessageBoxButtons.OK);
+							AtmDialog.Show(message, MessageBoxButtons.OK);
 						}
 					}
 					else if (!this.OutOfService)
 					{
-						this.CallAttendant(messageDefault, null);
+						this.CallAttendant(message, null);
 					}
 					result = false;
 				}
 			}
 			catch (Exception ex)
 			{
-				this.CatchException(ex, MethodBase.GetCurrentMethod(), Array.Empty<object>());
+				this.CatchException(ex, MethodBase.GetCurrentMethod());
 				result = false;
 			}
 			return result;
