@@ -19,12 +19,12 @@ namespace ATM
 				member.giver.card_serno = giver.SerialNumber;
 				member.giver.last_code = giver.LastCode;
 				member.giver.out_token = giver.TokenGive;
-				dynamic member2 = new JObject();
-				member2.card_number = receiver.Number;
-				member2.card_serno = receiver.SerialNumber;
-				member2.last_code = receiver.LastCode;
-				member2.in_token = giver.TokenGive;
-				member.receiver = member2;
+				dynamic receiverData = new JObject();
+				receiverData.card_number = receiver.Number;
+				receiverData.card_serno = receiver.SerialNumber;
+				receiverData.last_code = receiver.LastCode;
+				receiverData.in_token = giver.TokenGive;
+				member.receiver = receiverData;
 				member.shift_id = Shift.ID;
 				member.account_day = AccountDay.ToString(Global.DateFormat);
 				member.created_at = DateTime.Now.ToString(Global.TimeFormat);
@@ -45,7 +45,7 @@ namespace ATM
 			}
 			catch (Exception ex)
 			{
-				CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod(), new object[2] { giver, receiver });
+				CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod(), giver, receiver);
 			}
 		}
 	}

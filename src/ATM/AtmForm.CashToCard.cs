@@ -72,7 +72,7 @@ namespace ATM
 			}
 			catch (Exception ex)
 			{
-				CatchException(ex, MethodBase.GetCurrentMethod(), new object[] { cash });
+				CatchException(ex, MethodBase.GetCurrentMethod(), cash);
 			}
 			return success;
 		}

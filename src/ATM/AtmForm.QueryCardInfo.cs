@@ -64,7 +64,7 @@ namespace ATM
             }
             catch (Exception exc)
             {
-                CatchException(exc, System.Reflection.MethodBase.GetCurrentMethod(), new object[] { card });
+                CatchException(exc, System.Reflection.MethodBase.GetCurrentMethod(), card);
             }
         }
     }

@@ -224,7 +224,7 @@ namespace ATM
 
                     if(c >= 0)
                     {
-                        Global.Set(denoCounts, deno, c); ;
+                        Global.Set(denoCounts, deno, c);
                     } 
                 }
 

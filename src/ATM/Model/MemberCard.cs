@@ -40,14 +40,14 @@ namespace ATM
         return this;
       }
 
-      public JObject CopyTo(JObject source)
+      public JObject CopyTo(JObject target)
       {
-        if (source == null) source = new JObject();
-        source["transaction_id"] = ID.ToString();
-        source["transaction_log_id"] = LogID.ToString();
-        source["transaction_number"] = Number;
-        source["transaction_type"] = Type;
-        return source;
+        if (target == null) target = new JObject();
+        target["transaction_id"] = ID.ToString();
+        target["transaction_log_id"] = LogID.ToString();
+        target["transaction_number"] = Number;
+        target["transaction_type"] = Type;
+        return target;
       }
     }
 
@@ -107,14 +107,14 @@ namespace ATM
       data = Global.HexToBytes(hex);
       return true;
     }
-    public JObject CopyTo(JObject source)
+    public JObject CopyTo(JObject target)
     {
-      if (source == null) source = new JObject();
-      source["card_type"] = CardType;
-      source["card_number"] = Number;
-      source["card_serno"] = SerialNumber;
-      source["last_code"] = LastCode;
-      return source;
+      if (target == null) target = new JObject();
+      target["card_type"] = CardType;
+      target["card_number"] = Number;
+      target["card_serno"] = SerialNumber;
+      target["last_code"] = LastCode;
+      return target;
     }
     public static MemberCard Copy(JObject data)
     {

@@ -12,11 +12,11 @@ namespace ATM
         public OnSale ToSale { get; set; }
         public string Key { get { return ToSale.ToString().ToLower(); } set
             {
-                foreach (OnSale _val in Enum.GetValues(typeof(OnSale)))
+                foreach (OnSale sale in Enum.GetValues(typeof(OnSale)))
                 {
-                    if (value.ToLower() == _val.ToString().ToLower())
+                    if (value.ToLower() == sale.ToString().ToLower())
                     {
-                        ToSale = _val;
+                        ToSale = sale;
                         return;
                     }
                 }

@@ -22,12 +22,12 @@ namespace ATM
                     message = "No Reply."
                 };
             }
-            var dynamicObject = JsonConvert.DeserializeObject<Reply>(json);
-            if (dynamicObject == null)
+            var reply = JsonConvert.DeserializeObject<Reply>(json);
+            if (reply == null)
             {
-                dynamicObject = new Reply();
+                reply = new Reply();
             }
-            return dynamicObject;
+            return reply;
         }
     }
 }
