@@ -12,7 +12,7 @@ namespace ATM
 			try
 			{
 				dynamic para = new JObject();
-				para.action = "518";
+				para.action = ServerAction.CardToCard;
 				dynamic member = new JObject();
 				member.giver = new JObject();
 				member.giver.card_number = giver.Number;

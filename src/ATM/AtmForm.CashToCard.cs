@@ -21,7 +21,7 @@ namespace ATM
 			{
 				DeviceOnOff(WebUI.Page.Unknown);
 				dynamic query = new JObject();
-				query.action = "523";
+				query.action = ServerAction.TopUp;
 				dynamic order = Exchange.CurrentOrder.ToJObject();
 				order.storage_type = 1;
 				order.transaction_id = card.Transaction.ID;
@@ -40,7 +40,7 @@ namespace ATM
 				{
 					if (Web.StorageType == WebUI.Storage.Cash)
                     {
-						reply.action = "513";
+						reply.action = AtmAction.TopUpResult;
 					}
 					card.Token = reply.data.token;
 					card.Point = reply.data.point;

@@ -46,7 +46,7 @@ namespace ATM
                         if ( LocalServerSyncSocket.Connected == true )
                         {
                             dynamic json = new JObject();
-                            json.action = "557";
+                            json.action = ServerAction.Print;
                             json.data = new JObject();
                             json.data.print_content = File.ReadAllText( file );
                             Reply local_reply = QueryServer(json);

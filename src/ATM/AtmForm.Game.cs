@@ -150,7 +150,7 @@ namespace ATM
                 if (raffle == RaffleType.NONE)
                 {
                     dynamic args = new JObject();
-                    args.action = "530";
+                    args.action = ServerAction.GiftList;
                     reply = QueryServer(args);
 
                     BackUp(reply.ToString(false), GiftListTxt);

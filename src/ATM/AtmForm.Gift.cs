@@ -31,7 +31,7 @@ namespace ATM
                             if (unsentLog != null)
                             {
                                 Gift.Load(unsentLog);
-                                res.action = "531";
+                                res.action = ServerAction.GetGift;
                                 res.success = true;
                                 res.data = Gift.Data;
                                 res.data.left = Exchange.Game.Play().LeftChance;
@@ -40,7 +40,7 @@ namespace ATM
                         }
 
                         dynamic data = new JObject();
-                        data.action = "531";
+                        data.action = ServerAction.GetGift;
                         data.data = new JObject();
                         data.data.sale_number = string.Empty;
                         if (!Exchange.Game.isOver)
@@ -75,7 +75,7 @@ namespace ATM
                     case RaffleType.ExtraToken:
                         {
                             dynamic request = new JObject();
-                            request.action = "531";
+                            request.action = ServerAction.GetGift;
                             request.data = new JObject();
                             request.data.raffle_id = Raffle.ID;
                             request.data.shift_id = Shift.ID;

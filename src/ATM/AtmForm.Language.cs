@@ -28,7 +28,7 @@ namespace ATM
             try
             {
                 dynamic request = new JObject();
-                request.action = "016";
+                request.action = ServerAction.LanguageList;
 
                 Reply response = QueryServer(request);
                 query = BackUp(response.ToString(false), LanguageListTxt);

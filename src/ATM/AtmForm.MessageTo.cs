@@ -18,7 +18,7 @@ namespace ATM
             dynamic jobject = new JObject();
             try
             {
-                jobject.action = "008";
+                jobject.action = ServerAction.Cashier;
                 jobject.client_uuid = UUID;
                 jobject.data = new JObject();
                 jobject.data.target = "client";
@@ -38,7 +38,7 @@ namespace ATM
             dynamic jobject = new JObject();
             try
             {
-                jobject.action = "008";
+                jobject.action = ServerAction.Cashier;
                 jobject.client_uuid = UUID;
                 jobject.data = new JObject();
                 jobject.data.target = target.ToString().ToLower();

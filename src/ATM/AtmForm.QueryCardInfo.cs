@@ -14,7 +14,7 @@ namespace ATM
                 }
 
                 dynamic json = new Newtonsoft.Json.Linq.JObject();
-                json.action = "521";
+                json.action = ServerAction.PointTransferCheck;
                 json.data = new Newtonsoft.Json.Linq.JObject();
                 json.data.card_number = card.Number;
                 json.data.card_serno = card.SerialNumber;

@@ -28,7 +28,7 @@ namespace ATM
                 if (this.Web.HomeClick == WebUI.Button.TopUp || this.Web.HomeClick == WebUI.Button.PickUp || this.Web.HomeClick == WebUI.Button.GiveToken) cardLock = 1;
                 dynamic msg = new JObject();
 
-                msg.action = "520";
+                msg.action = ServerAction.CardInfo;
                 msg.data = new JObject();
                 msg.data.card_type = card.CardType;
                 msg.data.card_lock = cardLock;

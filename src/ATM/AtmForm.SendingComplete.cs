@@ -48,7 +48,7 @@ namespace ATM
 						{
 							this.TokenPickUp.End();
 							dynamic stateJson = new JObject();
-							stateJson.action = "526";
+							stateJson.action = ServerAction.PickUp;
 							stateJson.data = new JObject();
 							stateJson.data.card_number = this.Card.Number;
 							stateJson.data.card_serno = this.Card.SerialNumber;

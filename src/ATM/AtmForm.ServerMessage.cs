@@ -22,7 +22,7 @@ namespace ATM
             JObject message = new JObject();
             try
             {
-                message["action"] = "008";
+                message["action"] = ServerAction.Cashier;
 
                 message["client_uuid"] = UUID;
 
@@ -131,7 +131,7 @@ namespace ATM
                                     default://0
                                         Action func = () =>
                                         {
-                                            JObject pingReplyObj = new JObject() { { "action", "9001" } };
+                                            JObject pingReplyObj = new JObject() { { "action", ServerAction.Ping } };
                                             int nextWait = Config.LocalServer.PingSec.Get();
                                             while (Logged && nextWait > 0)
                                             {
@@ -266,7 +266,7 @@ namespace ATM
             List<Product> productList = new List<Product>();
             try
             {
-                JObject requestObj = new JObject() { { "action", "509" } };
+                JObject requestObj = new JObject() { { "action", ServerAction.ProductList } };
                 Reply result = QueryServer(requestObj);
                 if (result.success)
                 {

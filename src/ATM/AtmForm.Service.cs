@@ -47,7 +47,7 @@ namespace ATM
 				data = this.Card.CopyTo(data);
 				data = this.Card.Transaction.CopyTo(data);
 				dynamic query = new JObject();
-				query.action = "532";
+				query.action = ServerAction.ShowGift;
 				query.data = data;
 				result = this.QueryServer(query);
 				if (this.Card != this.NoCard)
@@ -73,12 +73,12 @@ namespace ATM
 
 		public Reply GetGiftLog(int amount)
 		{
-			Reply reply = new Reply { action = "536" };
+			Reply reply = new Reply { action = ServerAction.GiftLog };
 			try
 			{
 				var query = new
 				{
-					action = "536",
+					action = ServerAction.GiftLog,
 					data = new
 					{
 						limit = amount.ToString(),

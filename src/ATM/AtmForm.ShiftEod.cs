@@ -27,7 +27,7 @@ namespace ATM
             var cardLevelList = new List<MemberCard.Levels>();
             try
             {
-                var msg = new { action = "409" };
+                var msg = new { action = ServerAction.CardLevelList };
                 var reply = QueryServer(JsonConvert.SerializeObject(msg));
                 if (reply.success)
                 {
@@ -236,7 +236,7 @@ namespace ATM
             var staffList = new List<Staff>();
             try
             {
-                var message = JsonConvert.SerializeObject(new { action = "013" });
+                var message = JsonConvert.SerializeObject(new { action = ServerAction.StaffList });
                 var reply = QueryServer(message);
                 if (reply.success)
                 {
@@ -268,7 +268,7 @@ namespace ATM
         {
             try
             {
-                var msg = new { action = "014" };
+                var msg = new { action = ServerAction.ShiftList };
                 var reply = QueryServer(JsonConvert.SerializeObject(msg));
                 if (reply?.success ?? false)
                 {
@@ -345,7 +345,7 @@ namespace ATM
                 QueryShiftList();
                 var data = new
                 {
-                    action = "552",
+                    action = ServerAction.ShiftReport,
                     data = new
                     {
                         accounting_date = AccountDay.ToString(Global.DateFormat),
@@ -414,7 +414,7 @@ namespace ATM
             {
                 var data = new
                 {
-                    action = "553",
+                    action = ServerAction.EodReport,
                     data = new
                     {
                         accounting_date = AccountDay.ToString(Global.DateFormat),

@@ -222,7 +222,7 @@ namespace ATM
                 if (query)
                 {
                     dynamic request = new JObject();
-                    request.action = "043";
+                    request.action = ServerAction.Media;
                     reply = QueryServer(request);
                     SaveMedia(reply);
                     BackUp(reply.ToString(false), MediaTxt);

@@ -76,7 +76,7 @@ namespace ATM {
 
                 if(query) {
                     dynamic sent = new JObject();
-                    sent.action = "580";
+                    sent.action = ServerAction.ProductRule;
                     reply = QueryServer(sent);
 
                     BackUp(reply.ToString(), ProductRuleTxt);
@@ -116,13 +116,13 @@ namespace ATM {
         /// <returns></returns>
         public Reply GetTokenRule(Boolean query = false) {
             Reply reply = new Reply();
-            reply.action = "510";
+            reply.action = ServerAction.TokenRule;
             reply.message = "Failed To Get Token Rule.";
             try {
 
                 if(query) {
                     dynamic sent = new JObject();
-                    sent.action = "510";
+                    sent.action = ServerAction.TokenRule;
                     reply = QueryServer(sent);
 
                     SaveRuleImage(reply);

@@ -16,7 +16,7 @@ namespace ATM {
         public void TokenToCard() {
             try {
                 dynamic token_to_member = new JObject();
-                token_to_member.action = "523";
+                token_to_member.action = ServerAction.TopUp;
                 token_to_member.data = new JObject();
                 token_to_member.data.card_number = Card.Number;
                 token_to_member.data.card_serno = Card.SerialNumber;
@@ -43,7 +43,7 @@ namespace ATM {
                     ShiftIni.AddInteger("TOKENS", "TOPUP", (int)TokenIN);
                     EODini.AddInteger("TOKENS", "TOPUP", (int)TokenIN);
                     if (Web.StorageType == WebUI.Storage.Cash) {
-                        result.action = "513";
+                        result.action = AtmAction.TopUpResult;
                     }
                     Card.Token = result.data.token;
                     Card.Point = result.data.point;

@@ -103,7 +103,7 @@ namespace ATM
                 }
 
                 dynamic _json = new JObject();
-                _json.action = "006";
+                _json.action = ServerAction.UploadOrder;
                 _order = ATM.Order.Parse(File.ReadAllText(orderPath));
                 _json.data = _order.ToJObject();
                 _json.data.products = MainForm.GetOrderProducts(_order.ToJObject());
