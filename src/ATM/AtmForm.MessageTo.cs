@@ -15,40 +15,40 @@ namespace ATM
     {
         public string MessageToClient(string uuid, string innerMessage)
         {
-            dynamic jobject = new JObject();
+            dynamic message = new JObject();
             try
             {
-                jobject.action = ServerAction.Cashier;
-                jobject.client_uuid = UUID;
-                jobject.data = new JObject();
-                jobject.data.target = "client";
-                jobject.data.target_uuid = uuid;
-                jobject.data.message = innerMessage;
+                message.action = ServerAction.Cashier;
+                message.client_uuid = UUID;
+                message.data = new JObject();
+                message.data.target = "client";
+                message.data.target_uuid = uuid;
+                message.data.message = innerMessage;
             }
             catch (Exception ex)
             {
                 CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod(), uuid, innerMessage);
             }
-            return jobject.ToString();
+            return message.ToString();
         }
 
 
         private string MessageTo(Target target, string innerMessage)
         {
-            dynamic jobject = new JObject();
+            dynamic message = new JObject();
             try
             {
-                jobject.action = ServerAction.Cashier;
-                jobject.client_uuid = UUID;
-                jobject.data = new JObject();
-                jobject.data.target = target.ToString().ToLower();
-                jobject.data.message = innerMessage;
+                message.action = ServerAction.Cashier;
+                message.client_uuid = UUID;
+                message.data = new JObject();
+                message.data.target = target.ToString().ToLower();
+                message.data.message = innerMessage;
             }
             catch (Exception ex)
             {
                 CatchException(ex, System.Reflection.MethodBase.GetCurrentMethod(), innerMessage);
             }
-            return jobject.ToString();
+            return message.ToString();
         }
     }
 }

@@ -94,8 +94,8 @@ namespace ATM.OtherForm
         {
             try
             {
-                string num = labelTokenLevel.Text;
-                if (AtmDialog.YesNo(this.MultiLanguage.GetMessageDefault(33, MessageType.M, num)) != DialogResult.Yes) return;
+                string tokenLevel = labelTokenLevel.Text;
+                if (AtmDialog.YesNo(this.MultiLanguage.GetMessageDefault(33, MessageType.M, tokenLevel)) != DialogResult.Yes) return;
 
                 Token.Sending sending = MainForm.Emptying;
                 MainForm.Staff.Setting.Empty(sending.Sent);
